@@ -11,7 +11,7 @@ namespace UnityEngine
 
         public GameObject gameObject { get => go; internal set => go = value; }
         public Transform transform => go?.transform;
-        public new string name { get => go?.name; set { if (go != null) go.name = value; } }
+        public override string name { get => go?.name; set { if (go != null) go.name = value; } }
         public string tag { get => go.tag; set => go.tag = value; }
         public bool CompareTag(string t) => go.CompareTag(t);
 

@@ -11,7 +11,8 @@ namespace UnityEngine
         private readonly int instanceId = nextId++;
         internal bool destroyed;
 
-        public string name { get; set; } = "";
+        private string nameField = "";
+        public virtual string name { get => nameField; set => nameField = value; }
         public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() => instanceId;

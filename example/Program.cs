@@ -1,0 +1,111 @@
+// The start: plays the host's part (Unity loading the scene, the visual-novel engine running the
+// scenario's rows) for the game's scripts, and prints what each row changed.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Utage;
+
+public static class Program
+{
+    private static AdvEngine engine;
+
+    public static int Main(string[] args)
+    {
+        if (args.Length < 2)
+        {
+            Console.Error.WriteLine("usage: example <params.csv> <scenario.csv>");
+            return 2;
+        }
+        var paramRows = ReadCsv(args[0]);
+        var scenarioRows = ReadCsv(args[1]);
+
+        // The first scene: the engine with the game's command dispatcher on its SendMessageTarget.
+        Host.RegisterScene("Main", BuildMainScene);
+        Host.LoadScene("Main");
+        Host.Step();
+
+        // The parameter sheet: Label,Type,Value.
+        foreach (var c in paramRows) engine.Param.Declare(c[0], c[1], c.Length > 2 ? c[2] : "");
+
+        // The labels the scenario defines: a row whose Command cell is *Label.
+        foreach (var c in scenarioRows.Where(c => c[0].StartsWith("*")))
+            engine.DataManager.AddScenarioLabel(c[0].Substring(1));
+
+        int line = 1;
+        foreach (var c in scenarioRows)
+        {
+            line++;
+            if (c[0].StartsWith("*"))
+            {
+                // The player enters the label as it reads on.
+                engine.ScenarioPlayer.CurrentThread.ScenarioLabel = c[0].Substring(1);
+                Console.WriteLine($"{line}: {c[0]}");
+                continue;
+            }
+            if (c[0] != "SendMessage")
+            {
+                Console.WriteLine($"{line}: {c[0]} (not a SendMessage row, skipped)");
+                continue;
+            }
+            RunRow(line, c.Skip(1).ToArray());
+        }
+        return 0;
+    }
+
+    private static void BuildMainScene()
+    {
+        engine = new GameObject("AdvEngine").AddComponent<AdvEngine>();
+        var target = new GameObject("AdvCommandManager");
+        target.AddComponent<AdvCommandManager>();
+        engine.ScenarioPlayer.SendMessageTarget = target;
+    }
+
+    /// <summary>Runs one SendMessage row as the engine does, stepping frames while it waits.</summary>
+    private static void RunRow(int line, string[] cells)
+    {
+        var before = engine.Param.Values.ToDictionary(p => p.Key, p => p.Value);
+        int jumps = engine.JumpHistory.Count, logs = Host.Logs.Count;
+
+        var command = new AdvCommandSendMessage(cells);
+        engine.ScenarioPlayer.RunSendMessage(command);
+        for (int i = 0; i < 600 && command.IsWait; i++) Host.Step();
+
+        Console.WriteLine($"{line}: {string.Join(",", cells.Select(s => s.Contains(",") ? $"\"{s}\"" : s)).TrimEnd(',')}");
+        var changed = engine.Param.Values.Where(p => !before.ContainsKey(p.Key) || !Equals(before[p.Key], p.Value)).ToList();
+        foreach (var p in changed)
+            Console.WriteLine($"    {p.Key}: {(before.TryGetValue(p.Key, out var old) ? Show(old) : "-")} -> {Show(p.Value)}");
+        foreach (var label in engine.JumpHistory.Skip(jumps))
+            Console.WriteLine($"    jumped to *{label}");
+        if (changed.Count == 0 && engine.JumpHistory.Count == jumps) Console.WriteLine("    (no change)");
+        var problems = Host.Logs.Skip(logs).Where(l => l.type != LogType.Log).ToList();
+        foreach (var log in problems.Take(3))
+            Console.WriteLine($"    {log.type}: {log.message}");
+        if (problems.Count > 3) Console.WriteLine($"    ... {problems.Count - 3} more warnings or errors");
+    }
+
+    private static string Show(object value) => value is string s ? $"\"{s}\"" : value is bool b ? (b ? "TRUE" : "FALSE") : value.ToString();
+
+    /// <summary>The rows after the header; a cell may be quoted to hold commas.</summary>
+    private static List<string[]> ReadCsv(string path)
+    {
+        var rows = new List<string[]>();
+        foreach (var text in File.ReadLines(path).Skip(1))
+        {
+            if (string.IsNullOrWhiteSpace(text) || text.StartsWith("//")) continue;
+            var cells = new List<string>();
+            var cell = new System.Text.StringBuilder();
+            bool quoted = false;
+            foreach (var ch in text)
+            {
+                if (ch == '"') quoted = !quoted;
+                else if (ch == ',' && !quoted) { cells.Add(cell.ToString().Trim()); cell.Clear(); }
+                else cell.Append(ch);
+            }
+            cells.Add(cell.ToString().Trim());
+            rows.Add(cells.ToArray());
+        }
+        return rows;
+    }
+}

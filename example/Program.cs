@@ -33,23 +33,23 @@ public static class Program
         foreach (var c in scenarioRows.Where(c => c[0].StartsWith("*")))
             engine.DataManager.AddScenarioLabel(c[0].Substring(1));
 
-        int line = 1;
+        int row = 0;
         foreach (var c in scenarioRows)
         {
-            line++;
+            row++;
             if (c[0].StartsWith("*"))
             {
                 // The player enters the label as it reads on.
                 engine.ScenarioPlayer.CurrentThread.ScenarioLabel = c[0].Substring(1);
-                Console.WriteLine($"{line}: {c[0]}");
+                Console.WriteLine($"{row}: {c[0]}");
                 continue;
             }
             if (c[0] != "SendMessage")
             {
-                Console.WriteLine($"{line}: {c[0]} (not a SendMessage row, skipped)");
+                Console.WriteLine($"{row}: {c[0]} (not a SendMessage row, skipped)");
                 continue;
             }
-            RunRow(line, c.Skip(1).ToArray());
+            RunRow(row, c.Skip(1).ToArray());
         }
         return 0;
     }
@@ -63,7 +63,7 @@ public static class Program
     }
 
     /// <summary>Runs one SendMessage row as the engine does, stepping frames while it waits.</summary>
-    private static void RunRow(int line, string[] cells)
+    private static void RunRow(int row, string[] cells)
     {
         var before = engine.Param.Values.ToDictionary(p => p.Key, p => p.Value);
         int jumps = engine.JumpHistory.Count, logs = Host.Logs.Count;
@@ -72,10 +72,10 @@ public static class Program
         engine.ScenarioPlayer.RunSendMessage(command);
         for (int i = 0; i < 600 && command.IsWait; i++) Host.Step();
 
-        Console.WriteLine($"{line}: {string.Join(",", cells.Select(s => s.Contains(",") ? $"\"{s}\"" : s)).TrimEnd(',')}");
-        var changed = engine.Param.Values.Where(p => !before.ContainsKey(p.Key) || !Equals(before[p.Key], p.Value)).ToList();
+        Console.WriteLine($"{row}: {string.Join(",", cells.Select(s => s.Contains(",") ? $"\"{s}\"" : s)).TrimEnd(',')}");
+        var changed = engine.Param.Values.Where(p => !Equals(before[p.Key], p.Value)).ToList();
         foreach (var p in changed)
-            Console.WriteLine($"    {p.Key}: {(before.TryGetValue(p.Key, out var old) ? Show(old) : "-")} -> {Show(p.Value)}");
+            Console.WriteLine($"    {p.Key}: {Show(before[p.Key])} -> {Show(p.Value)}");
         foreach (var label in engine.JumpHistory.Skip(jumps))
             Console.WriteLine($"    jumped to *{label}");
         if (changed.Count == 0 && engine.JumpHistory.Count == jumps) Console.WriteLine("    (no change)");

@@ -41,7 +41,7 @@ public class CommandRuleTests : CommandTest
     {
         var engine = Engine("アイテム1_所持数,Int,1", "C3_疑惑値,Int,4", "C0_疑惑値,Int,0");
         Row(engine, "IncItemCount");
-        Assert.True(Logged(LogType.Error, "[IncItemCount] 対象スロットが見つかりません"));
+        Assert.True(Logged(LogType.Error, "[IncItemCount] 引数不足"));
         Row(engine, "ActiveCharMirror", "Load", "");
         Assert.True(Logged(LogType.Error, "Arg3(CID) is invalid for Load"));
         Assert.Equal(1, I(engine, "アイテム1_所持数"));

@@ -64,7 +64,7 @@ namespace Utage
 
     public enum AdvColumnName { Command, Arg1, Arg2, Arg3, Arg4, Arg5, Arg6 }
 
-    /// <summary>A SendMessage row: Name is Arg1; Arg2..Arg6 are the free cells.</summary>
+    /// <summary>A SendMessage row: Name is the Arg1 cell; Arg2..Arg6 are the free cells.</summary>
     public class AdvCommandSendMessage
     {
         private readonly string[] cells = new string[6];
@@ -75,8 +75,7 @@ namespace Utage
             for (int i = 0; i < cells.Length; i++) cells[i] = i < args.Length ? args[i] ?? "" : "";
         }
 
-        public string Name => Arg1;
-        public string Arg1 => cells[0];
+        public string Name => cells[0];
         public string Arg2 => cells[1];
         public string Arg3 => cells[2];
         public string Arg4 => cells[3];

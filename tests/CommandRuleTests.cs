@@ -61,6 +61,26 @@ public class CommandRuleTests : CommandTest
     }
 
     [Fact]
+    public void AddAllCharacterFiltersByKindAndSexAndRoomsHumansFirst()
+    {
+        var engine = Engine(Ch(0, false, youkai: true), Ch(1, false, youkai: true), Ch(2, false), "宿泊人数_人間,Int,0", "宿泊人数_人外,Int,0");
+        engine.Param.SetParameterBoolean("C1_性別_男性", true);
+        Row(engine, "AddAllCharacter", "ONLYYOUKAI", "ONLYFEMALE INCLUDEC0");
+        Assert.Equal(new[] { true, false, false }, new[] { B(engine, "C0_宿泊中フラグ"), B(engine, "C1_宿泊中フラグ"), B(engine, "C2_宿泊中フラグ") });
+        Row(engine, "AddAllCharacter", "RESETROOM;HUMANSFIRST");
+        Assert.Equal(new[] { 2, 1 }, new[] { I(engine, "C1_部屋番号"), I(engine, "C2_部屋番号") });
+        Assert.Equal(1, I(engine, "宿泊人数_人外"));
+    }
+
+    [Fact]
+    public void CharacterNewDayGlobalDrawsFromTheSharedPool()
+    {
+        var engine = Engine("キャラ配置場所,String,6", "C1_現在の場所,Int,2", "C1_前日の場所,Int,0", "C2_現在の場所,Int,3");
+        Row(engine, "CharacterNewDay", "global", "range:C1-C2");
+        Assert.Equal(new[] { 6, 6, 2 }, new[] { I(engine, "C1_現在の場所"), I(engine, "C2_現在の場所"), I(engine, "C1_前日の場所") });
+    }
+
+    [Fact]
     public void DryRunChangesNoCharacter()
     {
         var engine = Engine(Ch(1, false), Ch(2, true), Ch(3, true, youkai: true), NoHumanAttackParams,

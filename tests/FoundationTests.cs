@@ -58,4 +58,39 @@ public class FoundationTests : HostTest
         Assert.Equal(0, GameController.Gold.Amount);
         Assert.True(Logged(LogType.Error, "SaveManager"));
     }
+
+    [Fact]
+    public void CheatFlagsExcludeEachOtherAndFireOnceInitialised()
+    {
+        StartGame();
+        int completes = 0, suicides = 0;
+        System.Action onComplete = () => completes++, onSuicide = () => suicides++;
+        CheatManager.OnForceStageComplete += onComplete;
+        CheatManager.OnForceSuicide += onSuicide;
+        try
+        {
+            var cheats = new GameObject("CheatManager").AddComponent<CheatManager>();
+            cheats.ForceStageComplete = true;
+            Assert.Equal(0, completes);
+            Host.Run(1.1f);
+            Assert.Equal(1, completes);
+
+            cheats.ForceSuicide = true;
+            Assert.False(cheats.ForceStageComplete);
+            Assert.Equal(1, suicides);
+
+            cheats.AddMoney(250);
+            cheats.AddMoney(-5);
+            Assert.Equal(250, GameController.Gold.Amount);
+
+            cheats.ResetAllCheats();
+            Assert.False(cheats.ForceSuicide);
+            Assert.Equal(1000, cheats.MoneyToAdd);
+        }
+        finally
+        {
+            CheatManager.OnForceStageComplete -= onComplete;
+            CheatManager.OnForceSuicide -= onSuicide;
+        }
+    }
 }

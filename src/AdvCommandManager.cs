@@ -37,6 +37,12 @@ public class AdvCommandManager : MonoBehaviour
             case "CharacterNewDay": CharacterNewDayCommands.Handle(engine, command); break;
             case "SetVisitId": VisitorIdCommands.Handle(engine, command); break;
             case "VisitorSetup": VisitorSetupCommands.Handle(engine, command); break;
+            case "MovieStart":
+            case "MovieStop":
+            case "MoviePause":
+            case "MovieResume":
+            case "MovieSpeed":
+            case "MovieVolume": MovieCommands.Handle(engine, command); break;
             default:
                 Debug.LogWarning($"[AdvCommandManager] 未登録のコマンド: {command.Name}");
                 break;

@@ -268,13 +268,13 @@ public static class MovieCommands
 
     static void DoStart(AdvEngine engine, AdvCommandSendMessage cmd)
     {
-        string targetName = GetArgOr(cmd, 1, DefaultTarget);
+        string targetName = DefaultTarget;
         string clipSpec   = GetArgOr(cmd, 2, null);
         float rate        = ParseFloat(GetArgOr(cmd, 3, "1.0"), 1f);
         bool loop         = ParseBool(GetArgOr(cmd, 4, "TRUE"), true);
         bool covering     = ParseBool(GetArgOr(cmd, 5, "TRUE"), true);
 
-        float movieVol = Mathf.Clamp01(ParseFloat(GetArgOr(cmd, 5, null), 1f));
+        float movieVol = Mathf.Clamp01(ParseFloat(GetArgOr(cmd, 6, null), 1f));
 
         if (string.IsNullOrEmpty(clipSpec))
         {
@@ -368,7 +368,7 @@ public static class MovieCommands
 
     static void DoStop(AdvEngine engine, AdvCommandSendMessage cmd)
     {
-        if (!TryGetTarget(GetArgOr(cmd, 1, DefaultTarget), out var go, out var vp, out var raw)) return;
+        if (!TryGetTarget(DefaultTarget, out var go, out var vp, out var raw)) return;
 
         vp.Stop();
         vp.clip = null;
@@ -393,13 +393,13 @@ public static class MovieCommands
 
     static void DoPause(AdvEngine engine, AdvCommandSendMessage cmd)
     {
-        if (!TryGetTarget(GetArgOr(cmd, 1, DefaultTarget), out var go, out var vp, out var raw)) return;
+        if (!TryGetTarget(DefaultTarget, out var go, out var vp, out var raw)) return;
         vp.playbackSpeed = 0f;
     }
 
     static void DoResume(AdvEngine engine, AdvCommandSendMessage cmd)
     {
-        string targetName = GetArgOr(cmd, 1, DefaultTarget);
+        string targetName = DefaultTarget;
         float rate = ParseFloat(GetArgOr(cmd, 2, "1.0"), 1f);
 
         if (!TryGetTarget(targetName, out var go, out var vp, out var raw)) return;
@@ -409,7 +409,7 @@ public static class MovieCommands
 
     static void DoSpeed(AdvEngine engine, AdvCommandSendMessage cmd)
     {
-        string targetName = GetArgOr(cmd, 1, DefaultTarget);
+        string targetName = DefaultTarget;
         float rate = ParseFloat(GetArgOr(cmd, 2, "1.0"), 1f);
         if (!TryGetTarget(targetName, out var go, out var vp, out var raw)) return;
         vp.playbackSpeed = rate;
@@ -420,7 +420,7 @@ public static class MovieCommands
 
     static void DoVolume(AdvEngine engine, AdvCommandSendMessage cmd)
     {
-        string targetName = GetArgOr(cmd, 1, DefaultTarget);
+        string targetName = DefaultTarget;
         float raw = Mathf.Clamp01(ParseFloat(GetArgOr(cmd, 2, "1.0"), 1f));
 
         if (!TryGetTarget(targetName, out var go, out var vp, out var raw0)) return;

@@ -91,6 +91,7 @@ namespace UnityEngine
             SceneManager.Clear();
             Time.ResetAll();
             Input.Reset();
+            InputSystem.InputSystem.ResetDevices(); MouseEvents.Reset(); AudioListener.volume = 1f;
         }
 
         internal static void Register(GameObject go) => objects.Add(go);

@@ -1,0 +1,21 @@
+// Stand-in for the visual-novel engine (Utage AdvUguiLoadGraphicFile): not the project's own code.
+// Loads a texture by path (Resources, as the host registers it) into the RawImage on its object.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Utage
+{
+    public class AdvUguiLoadGraphicFile : MonoBehaviour
+    {
+        public string FilePath { get; private set; } = "";
+
+        public void LoadTextureFile(string path)
+        {
+            FilePath = path ?? "";
+            var texture = Resources.Load<Texture>(FilePath);
+            if (texture == null) Debug.LogError("AdvUguiLoadGraphicFile: " + FilePath + " is not found");
+            var raw = GetComponent<RawImage>();
+            if (raw != null) raw.texture = texture;
+        }
+    }
+}

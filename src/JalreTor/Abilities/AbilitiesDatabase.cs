@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace JalreTor.Abilities
+{
+    /// <summary>
+    /// The abilities of the game. The character list hands it to each item together with the character.
+    /// </summary>
+    [CreateAssetMenu(fileName = "Abilities Database", menuName = "Brightfield/Abilities Database")]
+    public class AbilitiesDatabase : ScriptableObject
+    {
+    }
+}

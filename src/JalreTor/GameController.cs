@@ -1,3 +1,5 @@
+using JalreTor.Audio;
+using JalreTor.Input;
 using JalreTor.Save;
 using UnityEngine;
 
@@ -11,7 +13,12 @@ namespace JalreTor
     {
         private static GameController instance;
 
+        [SerializeField] AudioClip[] sounds;
+        [SerializeField] AudioClip music;
+
         public static SaveManager SaveManager { get; private set; }
+        public static AudioManager AudioManager { get; private set; }
+        public static InputManager InputManager { get; private set; }
         public static VibrationManager VibrationManager { get; private set; }
 
         /// <summary>
@@ -34,7 +41,19 @@ namespace JalreTor
 
             SaveManager = new SaveManager();
             Gold = SaveManager.GetSave<CurrencySave>("gold");
+            AudioManager = new AudioManager(SaveManager, gameObject, sounds, music);
+            InputManager = new InputManager(SaveManager);
             VibrationManager = new VibrationManager(SaveManager);
+        }
+
+        private void Update()
+        {
+            InputManager.Update();
+        }
+
+        public static void StopMusic()
+        {
+            if (AudioManager != null) AudioManager.StopMusic();
         }
     }
 }

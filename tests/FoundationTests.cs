@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using JalreTor;
 using JalreTor.Save;
+using JalreTor.Upgrades;
 using UnityEngine;
 using Xunit;
 
@@ -13,6 +16,32 @@ public class FoundationTests : HostTest
         Host.RegisterScene("Lobby", () => new GameObject("GameController").AddComponent<GameController>());
         Host.LoadScene("Lobby");
         Host.Step();
+    }
+
+    /// <summary>Sets a serialized field as the inspector would.</summary>
+    static void Set(object target, string field, object value) =>
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+
+    /// <summary>An upgrade asset: "cost:value" per level.</summary>
+    static UpgradeData Upgrade(int type, int devStartLevel, params string[] levels)
+    {
+        var data = ScriptableObject.CreateInstance<UpgradeData>();
+        var list = new List<string>();
+        foreach (var level in levels) list.Add("{\"cost\":" + level.Split(':')[0] + ",\"value\":" + level.Split(':')[1] + "}");
+        JsonUtility.FromJsonOverwrite("{\"upgradeType\":" + type + ",\"devStartLevel\":" + devStartLevel + ",\"levels\":[" + string.Join(",", list) + "]}", data);
+        return data;
+    }
+
+    /// <summary>The lobby's UpgradesManager with its database, as the scene holds it.</summary>
+    static UpgradesManager StartUpgrades(params UpgradeData[] upgrades)
+    {
+        var database = ScriptableObject.CreateInstance<UpgradesDatabase>();
+        Set(database, "upgrades", new List<UpgradeData>(upgrades));
+        var holder = new GameObject("UpgradesManager");
+        holder.SetActive(false);
+        Set(holder.AddComponent<UpgradesManager>(), "database", database);
+        holder.SetActive(true);
+        return UpgradesManager.Instance;
     }
 
     [Fact]
@@ -57,6 +86,36 @@ public class FoundationTests : HostTest
         StartGame();
         Assert.Equal(0, GameController.Gold.Amount);
         Assert.True(Logged(LogType.Error, "SaveManager"));
+    }
+
+    [Fact]
+    public void UpgradesStartAtDevLevelsAndResetRefundsWhatWasSpent()
+    {
+        UpgradeData[] Assets() => new[] { Upgrade(0, -1, "100:1.1", "200:1.2", "300:1.3"), Upgrade(1, 1, "50:5", "60:6", "70:7") };
+        StartGame();
+        var upgrades = StartUpgrades(Assets());
+        Assert.False(upgrades.IsUpgradeAquired((UpgradeType)0));
+        Assert.Equal(0f, upgrades.GetUpgadeValue((UpgradeType)0));
+        Assert.Equal(6f, upgrades.GetUpgadeValue((UpgradeType)1));
+        upgrades.IncrementUpgradeLevel((UpgradeType)0);
+        upgrades.IncrementUpgradeLevel((UpgradeType)0);
+        upgrades.IncrementUpgradeLevel((UpgradeType)1);
+        GameController.SaveManager.Save(false);
+
+        Restart();
+        StartGame();
+        upgrades = StartUpgrades(Assets());
+        Assert.Equal(1, upgrades.GetUpgradeLevel((UpgradeType)0));
+        Assert.Equal(2, upgrades.GetUpgradeLevel((UpgradeType)1));
+        Assert.Equal(100 + 200 + 70, upgrades.GetTotalSpentMoney());
+        upgrades.ResetAllUpgrades();
+
+        Restart();
+        StartGame();
+        upgrades = StartUpgrades(Assets());
+        Assert.Equal(370, GameController.Gold.Amount);
+        Assert.Equal(-1, upgrades.GetUpgradeLevel((UpgradeType)0));
+        Assert.Equal(1, upgrades.GetUpgradeLevel((UpgradeType)1));
     }
 
     [Fact]

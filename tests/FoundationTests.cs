@@ -2,21 +2,40 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using JalreTor;
+using JalreTor.Audio;
+using JalreTor.Easing;
+using JalreTor.Input;
+using JalreTor.Pool;
 using JalreTor.Save;
 using JalreTor.Upgrades;
 using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The stage game's foundation, each job from GameController's start in the first scene.</summary>
 public class FoundationTests : HostTest
 {
-    /// <summary>The first scene, holding the GameController, loaded as the game starts.</summary>
+    static readonly AudioClip Click = new AudioClip("Button Click"), Music = new AudioClip("Lobby Music", 60f);
+
+    /// <summary>The first scene, holding the GameController with its sounds, loaded as the game starts.</summary>
     static void StartGame()
     {
-        Host.RegisterScene("Lobby", () => new GameObject("GameController").AddComponent<GameController>());
+        Host.RegisterScene("Lobby", () =>
+        {
+            var holder = new GameObject("GameController");
+            holder.SetActive(false);
+            var controller = holder.AddComponent<GameController>();
+            Set(controller, "sounds", new[] { Click });
+            Set(controller, "music", Music);
+            holder.SetActive(true);
+        });
         Host.LoadScene("Lobby");
         Host.Step();
     }
+
+    static AudioSource SourceOf(AudioClip clip) =>
+        System.Array.Find(Object.FindObjectOfType<GameController>().GetComponents<AudioSource>(), s => s.clip == clip);
 
     /// <summary>Sets a serialized field as the inspector would.</summary>
     static void Set(object target, string field, object value) =>
@@ -42,6 +61,99 @@ public class FoundationTests : HostTest
         Set(holder.AddComponent<UpgradesManager>(), "database", database);
         holder.SetActive(true);
         return UpgradesManager.Instance;
+    }
+
+    [Fact]
+    public void StartMakesTheManagersOnceAndTheyPlayTheSounds()
+    {
+        StartGame();
+        var saves = GameController.SaveManager;
+        Assert.True(SourceOf(Music).isPlaying);
+        GameController.AudioManager.PlaySound(AudioManager.BUTTON_CLICK_HASH);
+        Assert.True(SourceOf(Click).isPlaying);
+        GameController.AudioManager.StopSound(Click);
+        Assert.False(SourceOf(Click).isPlaying);
+        GameController.AudioManager.PlaySound(AudioManager.CANCEL_HASH);
+        Assert.True(Logged(LogType.Warning, "AudioManager"));
+
+        Host.LoadScene("Lobby");
+        Host.Step();
+        Assert.Same(saves, GameController.SaveManager);
+        Assert.Single(Object.FindObjectsOfType<GameController>());
+        GameController.StopMusic();
+        Assert.False(SourceOf(Music).isPlaying);
+    }
+
+    [Fact]
+    public void SettingsAndTheActiveInputAreKeptAcrossRuns()
+    {
+        StartGame();
+        var changes = new List<(InputType, InputType)>();
+        GameController.InputManager.onInputChanged += (prev, next) => changes.Add((prev, next));
+        GameController.AudioManager.SoundVolume = 0f;
+        GameController.AudioManager.MusicVolume = 0.5f;
+        GameController.VibrationManager.IsVibrationEnabled = false;
+        Gamepad.current.buttonSouth.Press();
+        Host.Step();
+        Gamepad.current.buttonSouth.Release();
+        Host.Step();
+        Assert.Equal(new[] { (InputType.Keyboard, InputType.Gamepad) }, changes);
+        Assert.Equal(0.5f, SourceOf(Music).volume);
+
+        Restart();
+        StartGame();
+        Assert.Equal(0f, GameController.AudioManager.SoundVolume);
+        Assert.Equal(0.5f, GameController.AudioManager.MusicVolume);
+        Assert.False(GameController.VibrationManager.IsVibrationEnabled);
+        Assert.Equal(InputType.Gamepad, GameController.InputManager.ActiveInput);
+        Keyboard.current.enterKey.Press();
+        Host.Step();
+        Assert.Equal(InputType.Keyboard, GameController.InputManager.ActiveInput);
+    }
+
+    [Fact]
+    public void EasingsFollowScaledOrUnscaledTimeAndFinishOnce()
+    {
+        StartGame();
+        var image = new GameObject("Tint").AddComponent<Image>();
+        image.SetAlpha(0f);
+        var group = new GameObject("Card").AddComponent<CanvasGroup>();
+        var rect = new GameObject("Panel").AddComponent<RectTransform>();
+        int finished = 0, nextFrame = 0;
+        Time.timeScale = 0f;
+        image.DoAlpha(1f, 0.5f).SetUnscaledTime(true).SetOnFinish(() => finished++);
+        var fade = group.DoAlpha(0f, 0.5f);
+        var move = rect.DoAnchorPosition(new Vector2(100f, 0f), 1f).SetEasing(EasingType.SineIn).SetUnscaledTime(true);
+        EasingManager.DoNextFrame(() => nextFrame++);
+        Host.Step(0.25f);
+        Assert.Equal(1, nextFrame);
+        Assert.InRange(image.color.a, 0.49f, 0.51f);
+        Assert.InRange(rect.anchoredPosition.x, 1f, 10f);
+        move.StopIfExists();
+        Host.Run(0.5f);
+        Assert.Equal(1f, image.color.a);
+        Assert.Equal(1, finished);
+        Assert.False(move.IsActive);
+        Assert.InRange(rect.anchoredPosition.x, 1f, 10f);
+        Assert.True(fade.IsActive);
+        Assert.Equal(1f, group.alpha);
+        ((IEasingCoroutine)null).StopIfExists();
+    }
+
+    [Fact]
+    public void PoolHandsOutInactiveEntitiesAgain()
+    {
+        var prefab = new GameObject("Card");
+        var pool = new PoolComponent<Transform>(prefab, 2);
+        var first = pool.GetEntity();
+        var second = pool.GetEntity();
+        var third = pool.GetEntity();
+        Assert.NotSame(first, second);
+        Assert.NotSame(second, third);
+        second.gameObject.SetActive(false);
+        Assert.Same(second, pool.GetEntity());
+        pool.Destroy();
+        Assert.True(first.gameObject == null && third.gameObject == null);
     }
 
     [Fact]

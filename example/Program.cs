@@ -4,6 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using JalreTor;
+using JalreTor.Save;
+using JalreTor.Upgrades;
 using UnityEngine;
 using Utage;
 
@@ -25,6 +28,12 @@ public static class Program
         Host.RegisterScene("Main", BuildMainScene);
         Host.LoadScene("Main");
         Host.Step();
+
+        // The stage game's start: what GameController loaded from the data folder.
+        var upgrades = GameController.SaveManager.GetSave<UpgradesSave>("Upgrades Save");
+        upgrades.Init();
+        Console.WriteLine($"GameController: gold {GameController.Gold.Amount}, upgrade levels " +
+            string.Join(" ", Enumerable.Range(0, 3).Select(t => $"{t}:{upgrades.GetUpgradeLevel((UpgradeType)t)}")));
 
         // The parameter sheet: Label,Type,Value.
         foreach (var c in paramRows) engine.Param.Declare(c[0], c[1], c.Length > 2 ? c[2] : "");
@@ -51,6 +60,13 @@ public static class Program
             }
             RunRow(row, c.Skip(1).ToArray());
         }
+
+        // A lobby visit: the cheat adds gold, upgrade 0 goes up a level, and both are saved for
+        // the next run.
+        new GameObject("CheatManager").AddComponent<CheatManager>().AddMoney(100);
+        upgrades.SetUpgradeLevel(0, upgrades.GetUpgradeLevel(0) + 1);
+        GameController.SaveManager.Save(false);
+        Console.WriteLine($"GameController: saved gold {GameController.Gold.Amount}, upgrade 0 at level {upgrades.GetUpgradeLevel(0)}");
         return 0;
     }
 
@@ -60,6 +76,7 @@ public static class Program
         var target = new GameObject("AdvCommandManager");
         target.AddComponent<AdvCommandManager>();
         engine.ScenarioPlayer.SendMessageTarget = target;
+        new GameObject("GameController").AddComponent<GameController>();
     }
 
     /// <summary>Runs one SendMessage row as the engine does, stepping frames while it waits.</summary>

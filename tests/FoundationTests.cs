@@ -19,7 +19,7 @@ public class FoundationTests : HostTest
     static readonly AudioClip Click = new AudioClip("Button Click"), Music = new AudioClip("Lobby Music", 60f);
 
     /// <summary>The first scene, holding the GameController with its sounds, loaded as the game starts.</summary>
-    static void StartGame()
+    internal static void StartGame()
     {
         Host.RegisterScene("Lobby", () =>
         {

@@ -264,4 +264,36 @@ public class FoundationTests : HostTest
             CheatManager.OnForceSuicide -= onSuicide;
         }
     }
+
+    [Fact]
+    public void SpentMoneyRecordsKeepTheBestClear()
+    {
+        StartGame();
+        var spent = GameController.SaveManager.GetSave<StageSpentMoneySave>("Stage Spent Money");
+        Assert.Equal(StageClearStatus.NoData, spent.GetStageClearStatus(0));
+        Assert.True(spent.IsNewRecordBetter(0, -1));
+        spent.SetStageSpentMoney(0, -1);
+        Assert.False(spent.IsNewRecordBetter(0, -1));
+        Assert.True(spent.IsNewRecordBetter(0, 500));
+        spent.SetStageSpentMoney(0, 500);
+        Assert.False(spent.IsNewRecordBetter(0, 500));
+        Assert.True(spent.IsNewRecordBetter(0, 0));
+        spent.SetStageSpentMoney(1, 0);
+        Assert.Equal(StageClearStatus.ZeroCostClear, spent.GetStageClearStatus(1));
+        Assert.Equal(500, spent.GetTotalSpentMoneyAllStages());
+    }
+
+    [Fact]
+    public void StagesDatabaseClampsTheIdAndIsNullWhenEmpty()
+    {
+        var database = ScriptableObject.CreateInstance<StagesDatabase>();
+        Assert.Null(database.GetStage(0));
+        Assert.True(Logged(LogType.Error, "StagesDatabase"));
+        var first = ScriptableObject.CreateInstance<StageData>();
+        var last = ScriptableObject.CreateInstance<StageData>();
+        Set(database, "stages", new List<StageData> { first, last });
+        Assert.Same(last, database.GetStage(7));
+        Assert.Same(first, database.GetStage(-1));
+        Assert.True(Logged(LogType.Warning, "stageId=7"));
+    }
 }

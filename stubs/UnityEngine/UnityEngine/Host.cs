@@ -144,6 +144,7 @@ namespace UnityEngine
             {
                 if (go.activeInHierarchy) Deactivated(go.Subtree().Where(g => g.activeInHierarchy).ToList());
                 obj.OnDestroyed();
+                go.transform.destroyed = true;
                 obj.destroyed = true;
                 objects.Remove(go);
                 return;

@@ -6,21 +6,14 @@ namespace Utage
 {
     public class CustomProjectSetting : ScriptableObject
     {
-        static CustomProjectSetting instance;
-
-        /// <summary>The setting in use: the one set, else the one the scene's BootCustomProjectSetting holds.</summary>
+        /// <summary>The setting in use: the one the scene's BootCustomProjectSetting holds.</summary>
         public static CustomProjectSetting Instance
         {
             get
             {
-                if (instance == null)
-                {
-                    var boot = FindObjectOfType<BootCustomProjectSetting>();
-                    if (boot != null) instance = boot.CustomProjectSetting;
-                }
-                return instance;
+                var boot = FindObjectOfType<BootCustomProjectSetting>();
+                return boot != null ? boot.CustomProjectSetting : null;
             }
-            set { instance = value; }
         }
     }
 }

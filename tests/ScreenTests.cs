@@ -69,10 +69,10 @@ public class ScreenTests : HostTest
         Host.Step();
         Input.SetAxis("Mouse ScrollWheel", 0.1f);
         Host.Step();
-        Assert.Equal(0.6f, scroll.verticalNormalizedPosition, 3);
+        Assert.Equal(0.6f, scroll.normalizedPosition.y, 3);
         Input.SetAxis("Mouse ScrollWheel", -1f);
         Host.Step();
-        Assert.Equal(0f, scroll.verticalNormalizedPosition);
+        Assert.Equal(0f, scroll.normalizedPosition.y);
     }
 
     static Sprite[] Frames(int n)
@@ -105,7 +105,7 @@ public class ScreenTests : HostTest
 
     static ClickToExit ExitButton(string name, bool exits, bool toggleable)
     {
-        var go = new GameObject(name, typeof(BoxCollider));
+        var go = new GameObject(name, typeof(Collider));
         go.AddComponent<Renderer>().material = new Material((Shader)null);
         var button = go.AddComponent<ClickToExit>();
         Set(button, "exitToMainMenu", exits);
@@ -226,12 +226,12 @@ public class ScreenTests : HostTest
         var es = Events();
         var asset = ScriptableObject.CreateInstance<InputActionAsset>();
         var navigate = asset.AddActionMap("UI").AddAction("Navigate");
+        navigate.AddBinding("<Gamepad>/dpad");
         new GameObject("PlayerInput").AddComponent<PlayerInput>().actions = asset;
         var a = Chain(out _, out var down);
         Set(a, "triggerOnPointerEnter", true);
         Host.Step();
-        navigate.Enable();
-        navigate.SetValue(new Vector2(0f, -1f));
+        Gamepad.current.dpad.Set(new Vector2(0f, -1f));
         es.PointerEnter(a.gameObject);
         Host.Run(0.2f);
         Assert.Same(down.gameObject, es.currentSelectedGameObject);
@@ -248,7 +248,7 @@ public class ScreenTests : HostTest
     public void PressedButtonTextMovesDownAndBack()
     {
         var es = Events();
-        var button = new GameObject("Button", typeof(Button), typeof(BoxCollider));
+        var button = new GameObject("Button", typeof(Button), typeof(Collider));
         var text = MoverText(button);
         Set(button.AddComponent<utage.ButtonTextMover.AdvancedButtonTextMover>(), "buttonText", text);
         Host.Step();
@@ -342,7 +342,7 @@ public class ScreenTests : HostTest
         var item = new GameObject("Sound", typeof(Button)).AddComponent<UtageUguiSoundRoomItem>();
         item.title = new GameObject("Title").AddComponent<Text>();
         var clicked = new List<UtageUguiSoundRoomItem>();
-        item.Init(new AdvSoundSettingData("bgm01", "Morning", "Sound/bgm01"), clicked.Add, 0);
+        item.Init(new AdvSoundSettingData("Morning"), clicked.Add, 0);
         Assert.Equal("Morning", item.title.text);
         es.Click(item.gameObject);
         Assert.Equal(new[] { item }, clicked);

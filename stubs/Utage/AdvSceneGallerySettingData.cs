@@ -15,12 +15,7 @@ namespace Utage
 
     public class AdvSoundSettingData
     {
-        public AdvSoundSettingData(string key, string title, string filePath)
-        {
-            Key = key; LocalizedTitle = title; FilePath = filePath;
-        }
-        public string Key { get; }
+        public AdvSoundSettingData(string title) { LocalizedTitle = title; }
         public string LocalizedTitle { get; }
-        public string FilePath { get; }
     }
 }

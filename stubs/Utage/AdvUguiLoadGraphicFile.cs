@@ -7,13 +7,10 @@ namespace Utage
 {
     public class AdvUguiLoadGraphicFile : MonoBehaviour
     {
-        public string FilePath { get; private set; } = "";
-
         public void LoadTextureFile(string path)
         {
-            FilePath = path ?? "";
-            var texture = Resources.Load<Texture>(FilePath);
-            if (texture == null) Debug.LogError("AdvUguiLoadGraphicFile: " + FilePath + " is not found");
+            var texture = Resources.Load<Texture>(path ?? "");
+            if (texture == null) Debug.LogError("AdvUguiLoadGraphicFile: " + path + " is not found");
             var raw = GetComponent<RawImage>();
             if (raw != null) raw.texture = texture;
         }

@@ -1,35 +1,43 @@
 // Stand-in for the Unity Input System package (controls): not the project's own code.
 // The host presses and releases buttons and sets sticks before a frame; "this frame" means the
-// next frame Host.Step runs.
+// next frame Host.Step runs. A change performs (or cancels) the enabled actions bound to the control.
 namespace UnityEngine.InputSystem.Controls
 {
     public abstract class InputControl
     {
         protected InputControl(string name) { this.name = name; }
         public string name { get; }
-        public string path => "/" + name;
-        public abstract object ReadValueAsObject();
+        internal abstract object Value { get; }
         public abstract bool IsActuated();
     }
 
     public class ButtonControl : InputControl
     {
         private bool held;
-        private int pressFrame = -1, releaseFrame = -1;
+        private int pressFrame = -1;
 
         public ButtonControl(string name) : base(name) { }
 
         public virtual bool isPressed => held;
         public virtual bool wasPressedThisFrame => pressFrame == Time.frameCount;
-        public virtual bool wasReleasedThisFrame => releaseFrame == Time.frameCount;
-        public float ReadValue() => isPressed ? 1f : 0f;
-        public override object ReadValueAsObject() => ReadValue();
+        internal override object Value => held ? 1f : 0f;
         public override bool IsActuated() => isPressed;
 
         /// <summary>Host: the button goes down, for the next frame.</summary>
-        public void Press() { if (held) return; held = true; pressFrame = Time.frameCount + 1; }
-        /// <summary>Host: the button comes up, for the next frame.</summary>
-        public void Release() { if (!held) return; held = false; releaseFrame = Time.frameCount + 1; }
+        public void Press()
+        {
+            if (held) return;
+            held = true;
+            pressFrame = Time.frameCount + 1;
+            InputSystem.Changed(this);
+        }
+        /// <summary>Host: the button comes up.</summary>
+        public void Release()
+        {
+            if (!held) return;
+            held = false;
+            InputSystem.Changed(this);
+        }
     }
 
     public class Vector2Control : InputControl
@@ -37,9 +45,13 @@ namespace UnityEngine.InputSystem.Controls
         private Vector2 value;
         public Vector2Control(string name) : base(name) { }
         public Vector2 ReadValue() => value;
-        public override object ReadValueAsObject() => value;
+        internal override object Value => value;
         public override bool IsActuated() => value.sqrMagnitude > 0f;
-        /// <summary>Host: sets the value.</summary>
-        public void Set(Vector2 v) => value = v;
+        /// <summary>Host: sets the value (a stick pushed, or let go with zero).</summary>
+        public void Set(Vector2 v)
+        {
+            value = v;
+            InputSystem.Changed(this);
+        }
     }
 }

@@ -1,25 +1,20 @@
-// Stand-in for the Unity Input System package (PlayerInput): not the project's own code.
+// Stand-in for the Unity Input System package (PlayerInput): not the project's own code. While
+// enabled it keeps its asset's first action map enabled.
+using System.Linq;
+
 namespace UnityEngine.InputSystem
 {
     public class PlayerInput : MonoBehaviour
     {
-        private InputActionMap currentMap;
+        private InputActionAsset asset;
 
-        public InputActionAsset actions { get; set; }
-        public string defaultActionMap { get; set; }
-        public InputActionMap currentActionMap
+        public InputActionAsset actions
         {
-            get => currentMap;
-            set { currentMap?.Disable(); currentMap = value; currentMap?.Enable(); }
+            get => asset;
+            set { asset = value; if (isActiveAndEnabled) OnEnable(); }
         }
 
-        private void OnEnable()
-        {
-            if (currentMap == null && actions != null)
-                currentActionMap = actions.FindActionMap(defaultActionMap ?? "") ?? (actions.actionMaps.Count > 0 ? actions.actionMaps[0] : null);
-        }
-        private void OnDisable() => currentMap?.Disable();
-
-        public void SwitchCurrentActionMap(string mapNameOrId) => currentActionMap = actions?.FindActionMap(mapNameOrId);
+        private void OnEnable() => asset?.maps.FirstOrDefault()?.Enable();
+        private void OnDisable() => asset?.maps.FirstOrDefault()?.Disable();
     }
 }

@@ -3,8 +3,5 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class GraphicRaycaster : UIBehaviour
-    {
-        public bool ignoreReversedGraphics { get; set; } = true;
-    }
+    public class GraphicRaycaster : UIBehaviour { }
 }

@@ -4,9 +4,5 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         public virtual string text { get; set; } = "";
-        public int fontSize { get; set; } = 14;
-        public TextAnchor alignment { get; set; }
-        public FontStyle fontStyle { get; set; }
-        public bool supportRichText { get; set; } = true;
     }
 }

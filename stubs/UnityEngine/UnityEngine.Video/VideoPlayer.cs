@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.Video.VideoPlayer): not the project's own code.
-// Prepare makes the player prepared on a later frame; while playing, time advances by
-// deltaTime * playbackSpeed each frame, and the clip loops or ends at its length.
+// Prepare makes the player prepared on a later frame (Play prepares first); while playing, time
+// advances by deltaTime * playbackSpeed each frame, and the clip loops or ends at its length.
+// Nothing is shown or heard: audibleVolume tells the host what would be heard.
 using System.Collections.Generic;
 
 namespace UnityEngine.Video
@@ -8,30 +9,23 @@ namespace UnityEngine.Video
     public enum VideoRenderMode { CameraFarPlane, CameraNearPlane, RenderTexture, MaterialOverride, APIOnly }
     public enum VideoAudioOutputMode { None, AudioSource, Direct, APIOnly }
     public enum VideoAspectRatio { NoScaling, FitVertically, FitHorizontally, FitInside, FitOutside, Stretch }
-    public enum VideoSource { VideoClip, Url }
 
     public sealed class VideoPlayer : Behaviour
     {
-        public delegate void EventHandler(VideoPlayer source);
-
         private VideoClip clipField;
         private bool preparing, prepared, playing, paused;
         private int preparedAtFrame;
+        private double time;
         private readonly Dictionary<ushort, float> volumes = new Dictionary<ushort, float>();
         private readonly Dictionary<ushort, bool> tracks = new Dictionary<ushort, bool>();
         private VideoDriver driver;
 
-        public event EventHandler prepareCompleted;
-        public event EventHandler started;
-        public event EventHandler loopPointReached;
-
-        public VideoSource source { get; set; } = VideoSource.VideoClip;
+        /// <summary>A new clip stops the player and drops its preparation.</summary>
         public VideoClip clip
         {
             get => clipField;
             set { if (clipField == value) return; clipField = value; prepared = preparing = playing = paused = false; time = 0; }
         }
-        public string url { get; set; } = "";
         public bool playOnAwake { get; set; } = true;
         public bool waitForFirstFrame { get; set; } = true;
         public bool skipOnDrop { get; set; } = true;
@@ -45,14 +39,9 @@ namespace UnityEngine.Video
         public bool isPlaying => playing && !paused;
         public bool isPaused => paused;
         public bool canStep => prepared;
-        public double time { get; set; }
         public double length => clipField != null ? clipField.length : 0.0;
-        public ulong frameCount => clipField != null ? clipField.frameCount : 0;
-        public long frame
-        {
-            get => clipField == null ? -1 : (long)(time * clipField.frameRate);
-            set { if (clipField != null) time = value / clipField.frameRate; }
-        }
+        public ulong frameCount => clipField != null ? (ulong)(clipField.length * clipField.frameRate) : 0;
+        public long frame => clipField == null ? -1 : (long)(time * clipField.frameRate);
         public uint width => prepared && clipField != null ? clipField.width : 0;
         public uint height => prepared && clipField != null ? clipField.height : 0;
 
@@ -69,42 +58,33 @@ namespace UnityEngine.Video
             if (clipField == null) return;
             paused = false;
             playing = true;
-            if (!prepared) Prepare();
-            else started?.Invoke(this);
-            Driver();
+            Prepare();
         }
 
         public void Pause() { if (playing) paused = true; }
-        public void Stop() { playing = paused = false; prepared = preparing = false; time = 0; }
+        public void Stop() { playing = paused = prepared = preparing = false; time = 0; }
 
         public void EnableAudioTrack(ushort trackIndex, bool enabled) => tracks[trackIndex] = enabled;
-        public bool IsAudioTrackEnabled(ushort trackIndex) => !tracks.TryGetValue(trackIndex, out var e) || e;
         public void SetDirectAudioVolume(ushort trackIndex, float volume) => volumes[trackIndex] = Mathf.Clamp01(volume);
-        public float GetDirectAudioVolume(ushort trackIndex) => volumes.TryGetValue(trackIndex, out var v) ? v : 1f;
 
-        /// <summary>The volume the host hears from track 0: none unless output is Direct and the track on.</summary>
-        public float audibleVolume => isPlaying && audioOutputMode == VideoAudioOutputMode.Direct && IsAudioTrackEnabled(0) ? GetDirectAudioVolume(0) : 0f;
+        /// <summary>Host: the volume heard from track 0 (none unless playing with Direct output and the track on).</summary>
+        public float audibleVolume =>
+            isPlaying && audioOutputMode == VideoAudioOutputMode.Direct && (!tracks.TryGetValue(0, out var on) || on)
+                ? (volumes.TryGetValue(0, out var v) ? v : 1f) : 0f;
 
         private void Driver()
         {
-            if (driver == null || driver.destroyed) { driver = gameObject.AddComponent<VideoDriver>(); driver.player = this; driver.hideFlags = HideFlags.HideAndDontSave; }
+            if (driver == null) { driver = gameObject.AddComponent<VideoDriver>(); driver.player = this; }
         }
 
         internal void Tick()
         {
             if (!enabled) return;
-            if (preparing && Time.frameCount >= preparedAtFrame)
-            {
-                preparing = false; prepared = true;
-                prepareCompleted?.Invoke(this);
-                if (playing) started?.Invoke(this);
-                return;
-            }
+            if (preparing && Time.frameCount >= preparedAtFrame) { preparing = false; prepared = true; return; }
             if (!prepared || !playing || paused) return;
             time += Time.deltaTime * playbackSpeed;
             if (time >= length && length > 0)
             {
-                loopPointReached?.Invoke(this);
                 if (isLooping) time %= length;
                 else { time = length; playing = false; }
             }

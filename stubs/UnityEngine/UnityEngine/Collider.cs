@@ -8,20 +8,11 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
-    }
-
-    public sealed class BoxCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
     }
 
     public static class MouseEvents
     {
         private static GameObject over, pressed;
-
-        public static GameObject Over => over;
 
         // 2D colliders (another stand-in's types) count too: any component of a Collider2D kind.
         private static bool HasCollider(GameObject go) =>

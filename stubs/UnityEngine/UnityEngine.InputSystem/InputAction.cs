@@ -43,6 +43,9 @@ namespace UnityEngine.InputSystem
             return v is T t ? t : default;
         }
 
+        /// <summary>Host: the action is performed now, as when a bound control is actuated (when enabled).</summary>
+        public void Perform() { if (enabled) performed?.Invoke(new CallbackContext()); }
+
         internal void ControlChanged(InputControl control)
         {
             if (!enabled || !Controls.Contains(control)) return;

@@ -18,7 +18,7 @@ public class MovieTests : HostTest
         Host.RegisterScene("Home", () =>
         {
             engine = MakeEngine("Param_ムービー再生中,Bool,false");
-            movie = new GameObject("homeMovie", typeof(RawImage), typeof(VideoPlayer));
+            movie = new GameObject("homeMovie", typeof(RawImage), typeof(VideoPlayer), typeof(Canvas));
             movie.SetActive(false);
         });
         Host.LoadScene("Home");
@@ -30,8 +30,9 @@ public class MovieTests : HostTest
     public void MovieStartPlaysTheClipOnHomeMovieAndMovieStopStopsIt()
     {
         LoadHome("VOICE01");
-        Row(engine, "MovieStart", "VOICE01", "1.5", "TRUE", "TRUE", "0.8");
+        Row(engine, "MovieStart", "VOICE01", "1.5", "TRUE", "FALSE", "0.8");
         Host.Run(0.1f);
+        Assert.Equal(1200, movie.GetComponent<Canvas>().sortingOrder);
         Assert.True(movie.activeSelf && Player.isPlaying && Playing);
         Assert.Equal("VOICE01", Player.clip.name);
         Assert.Equal(1.5f, Player.playbackSpeed);
@@ -50,6 +51,7 @@ public class MovieTests : HostTest
         Row(engine, "MovieStart", "VOICE01");
         Host.Run(0.1f);
         Assert.True(Player.isPlaying && Player.isLooping);
+        Assert.Equal(400, movie.GetComponent<Canvas>().sortingOrder);
         Assert.Equal(1f, Player.playbackSpeed);
         Assert.Equal(1f, Player.audibleVolume);
     }

@@ -5,19 +5,17 @@ namespace Utage
 {
     public class UtageUguiTitle : MonoBehaviour
     {
+        /// <summary>Closes the title screen.</summary>
         public virtual void Close() => gameObject.SetActive(false);
     }
 
     public class UtageUguiMainGame : MonoBehaviour
     {
-        public AdvEngine Engine;
-
-        /// <summary>Opens the main game and starts the scenario at label.</summary>
+        /// <summary>Opens the main game and starts the scenario at label on the scene's engine.</summary>
         public virtual void OpenStartLabel(string label)
         {
             gameObject.SetActive(true);
-            if (Engine == null) Engine = FindObjectOfType<AdvEngine>();
-            Engine.JumpScenario(label);
+            FindObjectOfType<AdvEngine>().JumpScenario(label);
         }
     }
 }

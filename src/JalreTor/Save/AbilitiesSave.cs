@@ -1,7 +1,8 @@
 using System.Collections.Generic;
+using JalreTor.Save;
 using UnityEngine;
 
-namespace JalreTor.Save
+namespace JalreTor
 {
     /// <summary>
     /// Ability levels as parallel lists: index i of abilityTypes pairs with index i of levels.

@@ -1,8 +1,9 @@
 using System.Collections.Generic;
+using JalreTor.Save;
 using UnityEngine;
 using UnityEngine.Events;
 
-namespace JalreTor.Save
+namespace JalreTor
 {
     public class CharactersSave : ISave
     {

@@ -7,6 +7,7 @@ namespace JalreTor.Save
         [SerializeField] private int maxReachedStageId;
         [SerializeField] private int selectedStageId;
 
+        public int MaxReachedStageId => maxReachedStageId;
         public int SelectedStageId => selectedStageId;
 
         public void SetMaxReachedStageId(int stageId)

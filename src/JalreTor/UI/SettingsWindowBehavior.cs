@@ -127,6 +127,7 @@ namespace JalreTor.UI
         public void Init(UnityAction onBackButtonClicked)
         {
             backButton.onClick.AddListener(onBackButtonClicked);
+            if (exitButton != null) exitButton.onClick.AddListener(OnExitButtonClicked);
 
             // Hide the event input/dropdowns at startup
             if (eventInputField != null) eventInputField.gameObject.SetActive(false);

@@ -10,7 +10,8 @@ namespace JalreTor.UI
 {
     /// <summary>
     /// One character of the character list. A click (or a confirm from the window) makes a bought
-    /// character the saved selection; selecting or hovering the item only focuses it.
+    /// character the selection and writes the save at once; selecting or hovering the item only
+    /// focuses it.
     /// </summary>
     public class CharacterItemBehavior : MonoBehaviour, ISelectHandler, IPointerEnterHandler
     {
@@ -60,6 +61,7 @@ namespace JalreTor.UI
 
             GameController.AudioManager.PlaySound(AudioManager.BUTTON_CLICK_HASH);
             LobbyWindowBehavior.GetCharactersSave().SetSelectedCharacterId(characterId);
+            GameController.SaveManager.Save(false);
 
             OnCharacterSelected?.Invoke(data);
         }

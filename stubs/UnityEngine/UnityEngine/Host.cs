@@ -155,6 +155,10 @@ namespace UnityEngine
         {
             var copy = (Component)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
             copy.awoken = copy.started = false;
+            // Listeners added at run time stay with the original: the copy gets its own events.
+            for (var t = copy.GetType(); t != null; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (f.GetValue(copy) is Events.UnityEventBase e) f.SetValue(copy, Activator.CreateInstance(e.GetType(), true));
             return copy;
         }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace JalreTor.Abilities
@@ -8,5 +9,13 @@ namespace JalreTor.Abilities
     [CreateAssetMenu(fileName = "Abilities Database", menuName = "Brightfield/Abilities Database")]
     public class AbilitiesDatabase : ScriptableObject
     {
+        [SerializeField] List<AbilityData> abilities = new List<AbilityData>();
+
+        public int AbilitiesCount => abilities.Count;
+
+        public AbilityData GetAbility(int index)
+        {
+            return abilities[index];
+        }
     }
 }

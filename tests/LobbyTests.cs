@@ -19,7 +19,7 @@ public class LobbyTests : HostTest
     LobbyWindowBehavior lobby;
     CharactersWindowBehavior characters;
     SettingsWindowBehavior settings;
-    Button charactersButton, settingsButton, back, detail, cancel, settingsBack, exit, cheatButton, event1, event2;
+    Button charactersButton, settingsButton, back, detail, cancel, confirm, settingsBack, exit, cheatButton, event1, event2;
     Button addMoney, openStages, resetCheats, closeCheats;
     Toggle forceComplete, forceSuicide;
     Button[] stageButtons, toggles;
@@ -93,7 +93,7 @@ public class LobbyTests : HostTest
             ["lines"] = Add<TextMeshProUGUI>("Lines", cw), ["introduction"] = Add<TextMeshProUGUI>("Intro", cw),
             ["characterTrialText"] = Add<TextMeshProUGUI>("Trial", cw), ["characterTrialText2"] = trialText,
             ["frameObject"] = Node("Frame", cw), ["detailButtonText"] = detailText, ["characterPopupRect"] = popup.GetComponent<RectTransform>(),
-            ["characterBackgroundImage"] = Add<Image>("PopupBg", cw), ["confirmButton"] = Btn("Confirm", popup.transform), ["cancelButton"] = cancel,
+            ["characterBackgroundImage"] = Add<Image>("PopupBg", cw), ["confirmButton"] = confirm = Btn("Confirm", popup.transform), ["cancelButton"] = cancel,
         };
         foreach (var f in fields) Set(characters, f.Key, f.Value);
 
@@ -217,7 +217,7 @@ public class LobbyTests : HostTest
     }
 
     [Fact]
-    public void RightClickAndUiBackCloseTheWindowButBackClosesAnOpenPopupFirst()
+    public void RightClickAndUiBackCloseTheWindowAndThePopupCancelsOrConfirms()
     {
         StartLobby();
         Click(charactersButton);
@@ -233,6 +233,13 @@ public class LobbyTests : HostTest
         Assert.True(characters.gameObject.activeSelf);
         GameController.InputManager.InputAsset.UI.Back.Perform();
         Assert.False(characters.gameObject.activeSelf);
+
+        Host.RegisterScene("TS", () => { });
+        Click(charactersButton);
+        popup.SetActive(true);
+        Click(confirm); // confirm starts the first event
+        Assert.Equal("TS", SceneManager.GetActiveScene().name);
+        Assert.Equal(11, GameState.Event_no);
     }
 
     [Fact]

@@ -118,7 +118,7 @@ public class LobbyTests : HostTest
         toggles = new[] { "soundToggle", "musicToggle", "vibrationToggle" }.Select(name =>
         {
             var button = Btn(name, sw);
-            Set(settings, name, Set(button.gameObject.AddComponent<ToggleBehavior>(), "button", button));
+            Set(settings, name, Set(Set(button.gameObject.AddComponent<ToggleBehavior>(), "button", button), "onObject", Node("On", button.transform)));
             return button;
         }).ToArray();
         Set(settings, "backButton", settingsBack = Btn("Back", sw));
@@ -243,7 +243,7 @@ public class LobbyTests : HostTest
     }
 
     [Fact]
-    public void SettingsTogglesWriteTheVolumesAndVibrationAndExitLoadsTs()
+    public void SettingsTogglesWriteTheVolumesAndVibrationForTheNextRunAndExitLoadsTs()
     {
         StartLobby();
         Click(settingsButton);
@@ -261,6 +261,11 @@ public class LobbyTests : HostTest
         Click(exit);
         Assert.Equal("TS", SceneManager.GetActiveScene().name);
         Assert.True(GameState.Game_end);
+
+        Restart();
+        StartLobby();
+        Click(settingsButton);
+        Assert.Equal(new[] { true, true, false }, toggles.Select(t => t.transform.Find("On").gameObject.activeSelf));
     }
 
     [Fact]

@@ -29,7 +29,7 @@ namespace JalreTor.UI
         [SerializeField] GameObject characterEventButton; // キャラクターイベントボタン群
 
         [Header("Stages")]
-        [SerializeField] Button[] stageButtons;     // ステージごとのボタン（到達済みのみ押せる）
+        [SerializeField] Button[] stageButtons = new Button[0]; // ステージごとのボタン（到達済みのみ押せる）
         [SerializeField] TMP_Text stageText;
 
         public static LobbyWindowBehavior Instance { get; private set; }

@@ -6,8 +6,12 @@ using System.IO;
 using System.Linq;
 using JalreTor;
 using JalreTor.Save;
+using JalreTor.UI;
 using JalreTor.Upgrades;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Utage;
 
 public static class Program
@@ -67,6 +71,16 @@ public static class Program
         upgrades.SetUpgradeLevel(0, upgrades.GetUpgradeLevel(0) + 1);
         GameController.SaveManager.Save(false);
         Console.WriteLine($"GameController: saved gold {GameController.Gold.Amount}, upgrade 0 at level {upgrades.GetUpgradeLevel(0)}");
+
+        // The lobby: its Characters button opens the window, the first character is chosen (and
+        // saved), and the window's back button returns to the lobby.
+        Click("Characters");
+        var items = GameObject.Find("Items").transform;
+        EventSystem.current.Click(items.GetChild(0).gameObject);
+        Host.Step();
+        Click("Back");
+        Console.WriteLine($"Lobby: {items.childCount} characters listed, {GameObject.Find("Name").GetComponent<TMP_Text>().text} selected, " +
+            $"Characters window {(GameObject.Find("CharactersWindow") == null ? "closed" : "open")}");
         return 0;
     }
 
@@ -77,6 +91,68 @@ public static class Program
         target.AddComponent<AdvCommandManager>();
         engine.ScenarioPlayer.SendMessageTarget = target;
         new GameObject("GameController").AddComponent<GameController>();
+        BuildLobby();
+    }
+
+    /// <summary>The lobby with its Characters and Settings windows, their references set as the scene holds them.</summary>
+    private static void BuildLobby()
+    {
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+        var canvas = new GameObject("Canvas").transform;
+        var database = Set(ScriptableObject.CreateInstance<CharactersDatabase>(), "characters", new List<CharacterData>
+            { JsonUtility.FromJson<CharacterData>("{\"id\":1,\"name\":\"Aya\"}"), JsonUtility.FromJson<CharacterData>("{\"id\":2,\"name\":\"Bea\"}") });
+        var prefab = Ui("Item", Ui("Prefabs", canvas, false).transform);
+        Set(prefab.AddComponent<CharacterItemBehavior>(), "button", prefab.AddComponent<Button>());
+
+        var window = Ui("CharactersWindow", canvas, false).transform;
+        var characters = window.gameObject.AddComponent<CharactersWindowBehavior>();
+        var back = Btn("Back", window);
+        var backComponent = Set(back.gameObject.AddComponent<CharactersWindowBackButton>(), "backButton", back, "charactersWindow", characters);
+        Set(characters, "database", database, "itemPrefab", prefab, "itemsParent", Ui("Items", window).transform, "backButton", back,
+            "backButtonComponent", backComponent, "detailButton", Btn("Detail", window), "confirmButton", Btn("Confirm", window),
+            "cancelButton", Btn("Cancel", window), "lines", Text("Lines", window), "introduction", Text("Introduction", window),
+            "characterTrialText", Text("Trial", window), "characterTrialText2", Text("Trial2", window));
+
+        var settingsWindow = Ui("SettingsWindow", canvas, false).transform;
+        var settings = settingsWindow.gameObject.AddComponent<SettingsWindowBehavior>();
+        foreach (var toggle in new[] { "soundToggle", "musicToggle", "vibrationToggle" })
+            Set(settings, toggle, Set(Ui(toggle, settingsWindow).AddComponent<ToggleBehavior>(), "button", Btn("Button", settingsWindow)));
+        Set(settings, "backButton", Btn("SettingsBack", settingsWindow));
+
+        Set(Ui("Lobby", canvas).AddComponent<LobbyWindowBehavior>(), "charactersDatabase", database, "charactersWindow", characters,
+            "settingsWindow", settings, "charactersButton", Btn("Characters", canvas), "settingsButton", Btn("Settings", canvas),
+            "characterNameText", Text("Name", canvas));
+    }
+
+    private static GameObject Ui(string name, Transform parent, bool active = true)
+    {
+        var go = new GameObject(name);
+        go.AddComponent<RectTransform>();
+        go.transform.SetParent(parent, false);
+        go.SetActive(active);
+        return go;
+    }
+
+    private static Button Btn(string name, Transform parent) => Ui(name, parent).AddComponent<Button>();
+    private static TMP_Text Text(string name, Transform parent) => Ui(name, parent).AddComponent<TextMeshProUGUI>();
+
+    /// <summary>Sets serialized fields (name, value, ...) as the scene file would.</summary>
+    private static T Set<T>(T target, params object[] fieldsAndValues)
+    {
+        for (int i = 0; i < fieldsAndValues.Length; i += 2)
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField((string)fieldsAndValues[i], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+                if (f != null) { f.SetValue(target, fieldsAndValues[i + 1]); break; }
+            }
+        return target;
+    }
+
+    /// <summary>A click on the active object of that name, then a few frames.</summary>
+    private static void Click(string name)
+    {
+        EventSystem.current.Click(GameObject.Find(name));
+        for (int i = 0; i < 3; i++) Host.Step();
     }
 
     /// <summary>Runs one SendMessage row as the engine does, stepping frames while it waits.</summary>

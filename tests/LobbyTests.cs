@@ -318,6 +318,23 @@ public class LobbyTests : HostTest
         Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
     }
 
+    [Theory]
+    [InlineData(7, 17, true)]   // the trial locks the scenario of events 7 and up
+    [InlineData(10, 2, false)]  // event 10 is the shared event 2
+    public void EventNumbersFollowTheSelectedCharacterAndTheTrialLocksLateEvents(int eventNo, int loaded, bool locked)
+    {
+        StartLobby();
+        Host.RegisterScene("TS", () => { });
+        Click(charactersButton);
+        var button = Btn("Late", eventGroup.transform);
+        Set(Set(button.gameObject.AddComponent<SVR_Event>(), "eventNo", eventNo), "disableButtonWhenLocked", false);
+        Host.Step();
+        Click(button);
+        Assert.Equal(loaded, GameState.Event_no);
+        Assert.Equal(locked, GameState.scenarioLock);
+        Assert.True(GameState.Trial);
+    }
+
     [Fact]
     public void TintFadesInAndOutOnUnscaledTime()
     {

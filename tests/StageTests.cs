@@ -393,7 +393,6 @@ public class StageTests : HostTest
         var card = Cards()[1];
         var type = card.Data.AbilityType;
         EventSystem.current.Click(card.gameObject);
-        foreach (var l in Host.Logs) Console.WriteLine(l);
         Assert.True(StageController.AbilityManager.IsAbilityAquired(type));
         Assert.Equal(0, card.Data.Level);
 

@@ -22,8 +22,9 @@ namespace JalreTor
         private Vector3 baseScale;
         private Color baseColor;
 
-        public EnemyState State { get; private set; } = EnemyState.Idle;
-        public bool IsAlive => State == EnemyState.Alive;
+        private EnemyState state = EnemyState.Idle;
+
+        public bool IsAlive => state == EnemyState.Alive;
         public bool IsMoving { get; protected set; }
         public WaveOverride WaveOverride { get; set; }
 
@@ -35,7 +36,7 @@ namespace JalreTor
 
         public virtual void Play()
         {
-            State = EnemyState.Alive;
+            state = EnemyState.Alive;
             IsMoving = true;
 
             if (enemyCollider != null) enemyCollider.enabled = true;
@@ -75,7 +76,7 @@ namespace JalreTor
         {
             if (!IsAlive) return;
 
-            State = EnemyState.Dying;
+            state = EnemyState.Dying;
             IsMoving = false;
 
             if (enemyCollider != null) enemyCollider.enabled = false;
@@ -87,7 +88,7 @@ namespace JalreTor
                 .SetEasing(EasingType.SineIn)
                 .SetOnFinish(() =>
                 {
-                    State = EnemyState.Idle;
+                    state = EnemyState.Idle;
                     gameObject.SetActive(false);
                 });
         }

@@ -14,27 +14,27 @@ namespace JalreTor
 
         public event UnityAction<int> onXpLevelChanged;
 
-        public int Level { get; private set; } = 1;
-        public float XP { get; private set; }
+        private int level = 1;
+        private float xp;
 
         private void Start()
         {
             Redraw();
         }
 
-        public void AddXP(float xp)
+        public void AddXP(float amount)
         {
-            XP += xp;
+            xp += amount;
 
-            float needed = experienceData.GetXP(Level - 1);
+            float needed = experienceData.GetXP(level - 1);
             // A requirement of zero or less would level up forever, so it stops here.
-            while (needed > 0 && XP >= needed)
+            while (needed > 0 && xp >= needed)
             {
-                XP -= needed;
-                Level++;
-                onXpLevelChanged?.Invoke(Level);
+                xp -= needed;
+                level++;
+                onXpLevelChanged?.Invoke(level);
 
-                needed = experienceData.GetXP(Level - 1);
+                needed = experienceData.GetXP(level - 1);
             }
 
             Redraw();
@@ -44,9 +44,9 @@ namespace JalreTor
         {
             if (experienceUI == null) return;
 
-            float needed = experienceData.GetXP(Level - 1);
-            experienceUI.SetProgress(needed > 0 ? XP / needed : 0);
-            experienceUI.SetLevelText(Level);
+            float needed = experienceData.GetXP(level - 1);
+            experienceUI.SetProgress(needed > 0 ? xp / needed : 0);
+            experienceUI.SetLevelText(level);
         }
     }
 }

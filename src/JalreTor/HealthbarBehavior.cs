@@ -9,7 +9,8 @@ namespace JalreTor
     {
         [SerializeField] Transform fill;
 
-        public float MaxHealth { get; private set; }
+        private float maxHealth;
+
         public float Health { get; private set; }
 
         public bool IsZero => Health <= 0;
@@ -19,7 +20,7 @@ namespace JalreTor
         /// </summary>
         public void Init(float maxHealth)
         {
-            MaxHealth = maxHealth;
+            this.maxHealth = maxHealth;
             Health = maxHealth;
             Redraw();
         }
@@ -38,7 +39,7 @@ namespace JalreTor
             if (fill == null) return;
 
             var scale = fill.localScale;
-            scale.x = MaxHealth > 0 ? Health / MaxHealth : 0;
+            scale.x = maxHealth > 0 ? Health / maxHealth : 0;
             fill.localScale = scale;
         }
     }

@@ -9,7 +9,6 @@ namespace UnityEngine.Playables
     /// <summary>The state of one frame handed to a behaviour.</summary>
     public struct FrameData
     {
-        public float deltaTime { get; internal set; }
     }
 
     internal sealed class PlayableNode
@@ -41,12 +40,11 @@ namespace UnityEngine.Playables
         internal PlayableNode node;
 
         public static Playable Null => default;
-        public bool IsValid() => node != null;
         /// <summary>The local time of the playable: for a clip, the time since the clip's start.</summary>
         public double GetTime() => node?.time ?? 0d;
-        public void SetTime(double time) { if (node != null) node.time = time; }
+        internal void SetTime(double time) { if (node != null) node.time = time; }
         public double GetDuration() => node?.duration ?? 0d;
-        public void SetDuration(double duration) { if (node != null) node.duration = duration; }
+        internal void SetDuration(double duration) { if (node != null) node.duration = duration; }
         internal PlayableBehaviour Behaviour => node?.behaviour;
     }
 
@@ -62,8 +60,6 @@ namespace UnityEngine.Playables
         }
 
         public T GetBehaviour() => node?.behaviour as T;
-        public double GetTime() => node?.time ?? 0d;
-        public double GetDuration() => node?.duration ?? 0d;
 
         public static implicit operator Playable(ScriptPlayable<T> playable) => new Playable { node = playable.node };
     }

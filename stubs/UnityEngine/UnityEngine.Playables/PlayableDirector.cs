@@ -8,8 +8,7 @@ namespace UnityEngine.Playables
     /// <summary>
     /// Plays a timeline over the frames on scaled time: each clip's playable is created when the
     /// director starts playing; while the time is inside a clip, its behaviour gets OnBehaviourPlay
-    /// once and ProcessFrame every frame, and OnBehaviourPause when the time leaves it. At the end
-    /// the director stops.
+    /// once as the time enters the clip and ProcessFrame every frame. At the end the director stops.
     /// </summary>
     public class PlayableDirector : MonoBehaviour
     {
@@ -41,11 +40,8 @@ namespace UnityEngine.Playables
             state = PlayState.Playing;
         }
 
-        public void Pause() => state = PlayState.Paused;
-
         public void Stop()
         {
-            foreach (var c in clips.Where(c => c.playing)) Leave(c, 0f);
             clips.Clear();
             graph.Destroy();
             graph = default;
@@ -53,12 +49,12 @@ namespace UnityEngine.Playables
             time = 0d;
         }
 
-        public void RebuildGraph()
+        private void RebuildGraph()
         {
             clips.Clear();
             graph = PlayableGraph.Create();
             if (playableAsset is TimelineAsset timeline)
-                foreach (var track in timeline.GetOutputTracks().Where(t => !t.muted))
+                foreach (var track in timeline.GetOutputTracks())
                     foreach (var clip in track.GetClips())
                     {
                         var playable = track.CreateClipPlayable(graph, gameObject, clip);
@@ -68,18 +64,16 @@ namespace UnityEngine.Playables
         }
 
         /// <summary>Runs the clips at the current time without advancing it.</summary>
-        public void Evaluate() => Evaluate(0f);
-
-        private void Evaluate(float deltaTime)
+        public void Evaluate()
         {
             if (!graph.IsValid()) RebuildGraph();
-            var info = new FrameData { deltaTime = deltaTime };
+            var info = new FrameData();
             foreach (var c in clips.ToList())
             {
                 bool inside = time >= c.clip.start && time < c.clip.end;
                 if (!inside)
                 {
-                    if (c.playing) Leave(c, deltaTime);
+                    c.playing = false;
                     continue;
                 }
                 c.playable.SetTime(time - c.clip.start);
@@ -93,23 +87,12 @@ namespace UnityEngine.Playables
             }
         }
 
-        private void Leave(ClipState c, float deltaTime)
-        {
-            c.playing = false;
-            c.playable.Behaviour?.OnBehaviourPause(c.playable, new FrameData { deltaTime = deltaTime });
-        }
-
         private void Update()
         {
             if (state != PlayState.Playing) return;
             time += Time.deltaTime;
-            Evaluate(Time.deltaTime);
+            Evaluate();
             if (time >= duration) Stop();
-        }
-
-        private void OnDestroy()
-        {
-            if (state == PlayState.Playing) Stop();
         }
     }
 }

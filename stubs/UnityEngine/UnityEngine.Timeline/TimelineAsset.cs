@@ -19,7 +19,6 @@ namespace UnityEngine.Timeline
         {
             var track = ScriptableObject.CreateInstance<T>();
             track.name = name ?? typeof(T).Name;
-            track.timelineAsset = this;
             tracks.Add(track);
             return track;
         }

@@ -9,8 +9,6 @@ namespace UnityEngine.Timeline
         private double durationField;
 
         public Object asset { get; set; }
-        public TrackAsset parentTrack { get; internal set; }
-        public string displayName { get; set; }
         public double start { get; set; }
         public double duration
         {

@@ -12,9 +12,6 @@ namespace UnityEngine.Timeline
     {
         private readonly List<TimelineClip> clips = new List<TimelineClip>();
 
-        public TimelineAsset timelineAsset { get; internal set; }
-        public bool muted { get; set; }
-
         public IEnumerable<TimelineClip> GetClips() => clips;
 
         /// <summary>Adds a clip with a new asset of type T; a type the track does not accept throws.</summary>
@@ -25,7 +22,7 @@ namespace UnityEngine.Timeline
             if (!GetType().GetCustomAttributes<TrackClipTypeAttribute>(true).Any(a => a.inspectedType.IsAssignableFrom(assetType)))
                 throw new InvalidOperationException($"Clips of type {assetType} are not permitted on tracks of type {GetType()}");
             var asset = ScriptableObject.CreateInstance(assetType);
-            var clip = new TimelineClip { asset = asset, parentTrack = this, displayName = assetType.Name, start = clips.Count == 0 ? 0 : clips.Max(c => c.end), duration = 1 };
+            var clip = new TimelineClip { asset = asset, start = clips.Count == 0 ? 0 : clips.Max(c => c.end), duration = 1 };
             clips.Add(clip);
             return clip;
         }

@@ -390,10 +390,14 @@ public class StageTests : HostTest
         Assert.Equal(3, Cards().Select(c => c.Data).Distinct().Count());
 
         Host.Run(0.6f);
+        // The first card is selected and its ability's icon previewed by the abilities row.
+        Assert.Same(Cards()[0].gameObject, EventSystem.current.currentSelectedGameObject);
+        Assert.NotNull(GameObject.Find("Preview(Clone)"));
         var card = Cards()[1];
         var type = card.Data.AbilityType;
         EventSystem.current.Click(card.gameObject);
         Assert.True(StageController.AbilityManager.IsAbilityAquired(type));
+        Assert.Null(GameObject.Find("Preview(Clone)"));
         Assert.Equal(0, card.Data.Level);
 
         Host.Run(0.4f);

@@ -158,7 +158,7 @@ namespace UnityEngine
 
         private GameObject CopyTree(Transform parent, Dictionary<object, object> map)
         {
-            var copy = new GameObject(map.Count == 0 ? name + "(Clone)" : name) { activeSelfField = activeSelfField, tag = tag, layer = layer };
+            var copy = new GameObject(map.Count == 0 ? name + "(Clone)" : name, transform is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes) { activeSelfField = activeSelfField, tag = tag, layer = layer };
             map[this] = copy;
             map[transform] = copy.transform;
             copy.transform.CopyLocal(transform);

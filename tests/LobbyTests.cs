@@ -19,7 +19,7 @@ public class LobbyTests : HostTest
     LobbyWindowBehavior lobby;
     CharactersWindowBehavior characters;
     SettingsWindowBehavior settings;
-    Button charactersButton, settingsButton, back, detail, cancel, settingsBack, exit, cheatButton, event1, event2;
+    Button charactersButton, settingsButton, back, detail, cancel, confirm, settingsBack, exit, cheatButton, event1, event2;
     Button addMoney, openStages, resetCheats, closeCheats;
     Toggle forceComplete, forceSuicide;
     Button[] stageButtons, toggles;
@@ -93,7 +93,7 @@ public class LobbyTests : HostTest
             ["lines"] = Add<TextMeshProUGUI>("Lines", cw), ["introduction"] = Add<TextMeshProUGUI>("Intro", cw),
             ["characterTrialText"] = Add<TextMeshProUGUI>("Trial", cw), ["characterTrialText2"] = trialText,
             ["frameObject"] = Node("Frame", cw), ["detailButtonText"] = detailText, ["characterPopupRect"] = popup.GetComponent<RectTransform>(),
-            ["characterBackgroundImage"] = Add<Image>("PopupBg", cw), ["confirmButton"] = Btn("Confirm", popup.transform), ["cancelButton"] = cancel,
+            ["characterBackgroundImage"] = Add<Image>("PopupBg", cw), ["confirmButton"] = confirm = Btn("Confirm", popup.transform), ["cancelButton"] = cancel,
         };
         foreach (var f in fields) Set(characters, f.Key, f.Value);
 
@@ -118,7 +118,7 @@ public class LobbyTests : HostTest
         toggles = new[] { "soundToggle", "musicToggle", "vibrationToggle" }.Select(name =>
         {
             var button = Btn(name, sw);
-            Set(settings, name, Set(button.gameObject.AddComponent<ToggleBehavior>(), "button", button));
+            Set(settings, name, Set(Set(button.gameObject.AddComponent<ToggleBehavior>(), "button", button), "onObject", Node("On", button.transform)));
             return button;
         }).ToArray();
         Set(settings, "backButton", settingsBack = Btn("Back", sw));
@@ -217,7 +217,7 @@ public class LobbyTests : HostTest
     }
 
     [Fact]
-    public void RightClickAndUiBackCloseTheWindowButBackClosesAnOpenPopupFirst()
+    public void RightClickAndUiBackCloseTheWindowAndThePopupCancelsOrConfirms()
     {
         StartLobby();
         Click(charactersButton);
@@ -233,10 +233,17 @@ public class LobbyTests : HostTest
         Assert.True(characters.gameObject.activeSelf);
         GameController.InputManager.InputAsset.UI.Back.Perform();
         Assert.False(characters.gameObject.activeSelf);
+
+        Host.RegisterScene("TS", () => { });
+        Click(charactersButton);
+        popup.SetActive(true);
+        Click(confirm); // confirm starts the first event
+        Assert.Equal("TS", SceneManager.GetActiveScene().name);
+        Assert.Equal(11, GameState.Event_no);
     }
 
     [Fact]
-    public void SettingsTogglesWriteTheVolumesAndVibrationAndExitLoadsTs()
+    public void SettingsTogglesWriteTheVolumesAndVibrationForTheNextRunAndExitLoadsTs()
     {
         StartLobby();
         Click(settingsButton);
@@ -254,6 +261,11 @@ public class LobbyTests : HostTest
         Click(exit);
         Assert.Equal("TS", SceneManager.GetActiveScene().name);
         Assert.True(GameState.Game_end);
+
+        Restart();
+        StartLobby();
+        Click(settingsButton);
+        Assert.Equal(new[] { true, true, false }, toggles.Select(t => t.transform.Find("On").gameObject.activeSelf));
     }
 
     [Fact]

@@ -1,12 +1,14 @@
 using JalreTor.Abilities;
 using JalreTor.Abilities.UI;
+using JalreTor.UI;
 using UnityEngine;
 
 namespace JalreTor
 {
     /// <summary>
     /// The stage's controller. It hands out the field, the spawner and the ability manager to the
-    /// waves and enemies, and opens the abilities window on each level up.
+    /// waves and enemies, and opens the abilities window on each level up. When the player dies it
+    /// pauses the game and shows the stage failed screen.
     /// </summary>
     public class StageController : MonoBehaviour
     {
@@ -16,6 +18,8 @@ namespace JalreTor
         [SerializeField] ExperienceManager experienceManager;
         [SerializeField] AbilitiesWindowBehavior abilitiesWindow;
         [SerializeField] int levelUpAbilitiesCount = 3;
+        [SerializeField] PlayerBehavior player;
+        [SerializeField] StageFailedScreen stageFailedScreen;
 
         public static FieldManager FieldManager { get; private set; }
         public static EnemiesSpawner EnemiesSpawner { get; private set; }
@@ -33,11 +37,19 @@ namespace JalreTor
             abilitiesWindow.Init();
             abilitiesWindow.onPanelClosed += OnAbilitiesWindowClosed;
             experienceManager.onXpLevelChanged += OnXpLevelChanged;
+            if (player != null) player.onPlayerDied += OnPlayerDied;
         }
 
         private void OnDestroy()
         {
             experienceManager.onXpLevelChanged -= OnXpLevelChanged;
+            if (player != null) player.onPlayerDied -= OnPlayerDied;
+        }
+
+        private void OnPlayerDied()
+        {
+            Time.timeScale = 0f;
+            if (stageFailedScreen != null) stageFailedScreen.Show();
         }
 
         /// <summary>

@@ -221,17 +221,19 @@ public class StageTests : HostTest
         Assert.Equal(3, Alive().Count);
     }
 
-    // Job 49: a continuous wave of 2 per second spawns 2 in its first second, on a circle around the player.
+    // Job 49: a continuous wave of 2 per second spawns 2 in its first second, on a circle around the player;
+    // its override stops them.
     [Fact]
     public void ContinuousWaveSpawnsAtItsRate()
     {
-        Clip<ContinuousWave>(Waves(EnemyType.Regular), 0, 10, ("continuousSpawnPerSecond", 2f), ("circularSpawn", true));
+        Clip<ContinuousWave>(Waves(EnemyType.Regular), 0, 10, ("continuousSpawnPerSecond", 2f), ("circularSpawn", true),
+            ("waveOverride", new WaveOverride { speedMultiplier = 0 }));
         Build((EnemyType.Regular, EnemyPrefab<EnemyBehavior>("Enemy")));
         player.transform.position = new Vector3(3, 0, 0);
 
         Host.Run(0.95f);
         Assert.Equal(2, Alive().Count);
-        Assert.InRange(Vector2.Distance(Alive()[1].transform.position, player.transform.position), 7f, 8.01f);
+        Assert.Equal(8f, Vector2.Distance(Alive()[1].transform.position, player.transform.position), 3);
         Host.Run(1f);
         Assert.Equal(4, Alive().Count);
     }
@@ -468,9 +470,9 @@ public class StageTests : HostTest
         Assert.Equal(2, PlayerBehavior.GetSelectedCharacterNumber());
     }
 
-    // The field: inside its rectangle, less the inset only when asked.
+    // The field: inside its rectangle, less the inset only when asked. A kind without a prefab spawns nothing.
     [Fact]
-    public void FieldValidatesPositionsWithItsInset()
+    public void FieldInsetAndSpawnerWithoutPrefab()
     {
         Build();
         var field = StageController.FieldManager;
@@ -478,6 +480,9 @@ public class StageTests : HostTest
         Assert.False(field.ValidatePosition(new Vector2(9.5f, 0), new Vector2(1, 2), true));
         Assert.True(field.ValidatePosition(new Vector2(9f, -8f), new Vector2(1, 2), true));
         Assert.False(field.ValidatePosition(new Vector2(0, 10.1f), Vector2.zero, false));
+
+        Assert.Empty(StageController.EnemiesSpawner.Spawn(EnemyType.Charger, null, false, 2));
+        Assert.True(Logged(LogType.Error, "no prefab for Charger"));
     }
 
     // Offers: abilities not taken or below their last level; endgame ones only fill up; weapons are active abilities not taken.

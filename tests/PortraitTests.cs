@@ -262,4 +262,58 @@ public class PortraitTests : HostTest
         Assert.Equal(PlayState.Paused, director.state);
         Assert.Equal(0d, director.time);
     }
+
+    // Job 32: hits are not shown while a window such as the abilities window is open, nor for a
+    // selection without portrait data.
+    [Fact]
+    public void HitsAreNotShownWhileAWindowIsOpen()
+    {
+        Build();
+        var window = GameObject.Find("Stage").transform.Find("Abilities Window").gameObject;
+        window.SetActive(true);
+        Host.Run(0.15f);
+        player.TakeDamage(10);
+        Assert.Same(normal, standing.sprite);
+
+        window.SetActive(false);
+        Host.Run(0.15f);
+        player.TakeDamage(10);
+        Assert.Same(hurt, standing.sprite);
+        Host.Run(0.6f);
+
+        GameController.SaveManager.GetSave<CharactersSave>("Characters").SetSelectedCharacterId(5);
+        portrait.UpdateCharacterFromMonsterSurvivors();
+        Assert.True(Logged(LogType.Warning, "Character data not found for character number 6"));
+        player.TakeDamage(10);
+        Assert.Same(normal, standing.sprite);
+    }
+
+    // Job 34: a failed screen that is already findable is shown at once, and the player lives.
+    [Fact]
+    public void ForceDeathShowsAnActiveFailedScreenWithoutKilling()
+    {
+        Build();
+        failedScreen.gameObject.SetActive(true);
+        CheatManager.Instance.ForceSuicide = true;
+        Host.Run(0.5f);
+
+        Assert.True(Logged(LogType.Log, "StageFailedScreen.Show() called successfully"));
+        Assert.Equal(0f, Time.timeScale);
+        Assert.False(healthbar.IsZero);
+        Assert.Same(normal, standing.sprite);
+    }
+
+    // Job 34: the add-money event (CheatManager declares it; no line of src raises it, so the test
+    // raises it) deposits into the gold and saves it for the next run.
+    [Fact]
+    public void AddMoneyEventDepositsAndSaves()
+    {
+        Build();
+        var raise = (Action<int>)typeof(CheatManager).GetField("OnAddMoney", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        raise(500);
+        Assert.Equal(500, GameController.Gold.Amount);
+
+        Restart();
+        Assert.Equal(500, new SaveManager().GetSave<CurrencySave>("gold").Amount);
+    }
 }

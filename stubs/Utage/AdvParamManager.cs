@@ -58,7 +58,6 @@ namespace Utage
 
         public void SetParameterBoolean(string key, bool value) => Set(key, value);
         public void SetParameterInt(string key, int value) => Set(key, value);
-        public void SetParameterFloat(string key, float value) => Set(key, value);
         public void SetParameterString(string key, string value) => Set(key, value);
     }
 

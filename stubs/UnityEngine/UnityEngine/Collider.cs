@@ -42,7 +42,6 @@ namespace UnityEngine
         /// <summary>Host: the left button comes up; the pressed object gets OnMouseUp, and OnMouseUpAsButton when still under it.</summary>
         public static void Up()
         {
-            Input.Release(KeyCode.Mouse0);
             var p = pressed;
             pressed = null;
             if (p == null || p.destroyed) return;

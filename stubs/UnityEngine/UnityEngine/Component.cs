@@ -54,14 +54,10 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine((IEnumerator)Host.FindMethod(GetType(), methodName, 0).Invoke(this, null));
         public void StopCoroutine(Coroutine routine) => Host.StopCoroutine(this, routine, null);
         public void StopCoroutine(IEnumerator routine) => Host.StopCoroutine(this, null, routine);
-        public void StopAllCoroutines() => Host.StopCoroutine(this, null, null);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object

@@ -31,7 +31,6 @@ namespace UnityEngine
         public Transform transform => (Transform)components[0];
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public bool activeSelf => activeSelfField;
         public bool activeInHierarchy => !destroyed && activeSelfField && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public Scene scene => new Scene(dontDestroy || (transform.root.gameObject.dontDestroy) ? "DontDestroyOnLoad" : sceneName);
@@ -122,9 +121,6 @@ namespace UnityEngine
             }
             return Host.AllGameObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) => Host.AllGameObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Host.AllGameObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
@@ -158,7 +154,7 @@ namespace UnityEngine
 
         private GameObject CopyTree(Transform parent, Dictionary<object, object> map)
         {
-            var copy = new GameObject(map.Count == 0 ? name + "(Clone)" : name, transform is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes) { activeSelfField = activeSelfField, tag = tag, layer = layer };
+            var copy = new GameObject(map.Count == 0 ? name + "(Clone)" : name, transform is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes) { activeSelfField = activeSelfField, tag = tag };
             map[this] = copy;
             map[transform] = copy.transform;
             copy.transform.CopyLocal(transform);

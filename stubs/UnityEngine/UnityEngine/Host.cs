@@ -29,7 +29,6 @@ namespace UnityEngine
 
         /// <summary>Registers the builder that creates a scene's objects when it is loaded.</summary>
         public static void RegisterScene(string name, Action build) => scenes[name] = build;
-        public static bool HasScene(string name) => scenes.ContainsKey(name);
         public static IEnumerable<string> SceneNames => scenes.Keys;
 
         /// <summary>Loads a scene: the first load also runs the [RuntimeInitializeOnLoadMethod] methods.</summary>
@@ -40,7 +39,6 @@ namespace UnityEngine
             SceneManager.active = name;
             if (!initialized) RunInitializers(RuntimeInitializeLoadType.BeforeSceneLoad);
             if (scenes.TryGetValue(name, out var build)) build();
-            SceneManager.RaiseLoaded(name);
             if (!initialized) { initialized = true; RunInitializers(RuntimeInitializeLoadType.AfterSceneLoad); }
         }
 
@@ -88,7 +86,6 @@ namespace UnityEngine
             objects.Clear(); coroutines.Clear(); pendingDestroys.Clear(); assets.Clear(); scenes.Clear(); Logs.Clear();
             initialized = false;
             SceneManager.active = "";
-            SceneManager.Clear();
             Time.ResetAll();
             Input.Reset();
             InputSystem.InputSystem.ResetDevices(); MouseEvents.Reset(); AudioListener.volume = 1f;

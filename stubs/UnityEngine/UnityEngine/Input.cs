@@ -15,32 +15,23 @@ namespace UnityEngine
 
     public static class Input
     {
-        private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
         private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get; set; }
-        public static Vector2 mouseScrollDelta { get; set; }
         public static string inputString { get; set; } = "";
 
         /// <summary>Host: the key goes down now, for the next frame.</summary>
-        public static void Press(KeyCode key) { held.Add(key); down.Add(key); }
-        /// <summary>Host: the key is released now, for the next frame.</summary>
-        public static void Release(KeyCode key) { held.Remove(key); up.Add(key); }
+        public static void Press(KeyCode key) => down.Add(key);
         /// <summary>Host: sets an axis (Horizontal, Vertical, Mouse ScrollWheel, ...).</summary>
         public static void SetAxis(string name, float value) => axes[name] = value;
 
-        public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => up.Contains(KeyCode.Mouse0 + button);
         public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0f;
         public static float GetAxisRaw(string name) => axes.TryGetValue(name, out var v) ? Mathf.Sign(v) * Mathf.Ceil(Mathf.Abs(v)) : 0f;
 
-        internal static void EndFrame() { down.Clear(); up.Clear(); inputString = ""; mouseScrollDelta = Vector2.zero; }
-        internal static void Reset() { EndFrame(); held.Clear(); axes.Clear(); mousePosition = Vector3.zero; }
+        internal static void EndFrame() { down.Clear(); inputString = ""; }
+        internal static void Reset() { EndFrame(); axes.Clear(); mousePosition = Vector3.zero; }
     }
 }

@@ -13,9 +13,7 @@ namespace UnityEngine
 
         private string nameField = "";
         public virtual string name { get => nameField; set => nameField = value; }
-        public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID() => instanceId;
         public override int GetHashCode() => instanceId;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
         public override string ToString() => name;
@@ -99,6 +97,4 @@ namespace UnityEngine
             return o;
         }
     }
-
-    public enum HideFlags { None = 0, HideAndDontSave = 61 }
 }

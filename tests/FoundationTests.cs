@@ -37,10 +37,6 @@ public class FoundationTests : HostTest
     static AudioSource SourceOf(AudioClip clip) =>
         System.Array.Find(Object.FindObjectOfType<GameController>().GetComponents<AudioSource>(), s => s.clip == clip);
 
-    /// <summary>Sets a serialized field as the inspector would.</summary>
-    static void Set(object target, string field, object value) =>
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-
     /// <summary>An upgrade asset: "cost:value" per level.</summary>
     static UpgradeData Upgrade(int type, int devStartLevel, params string[] levels)
     {

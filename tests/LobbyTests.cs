@@ -26,16 +26,6 @@ public class LobbyTests : HostTest
     TextMeshProUGUI lobbyName, trialText, detailText;
     GameObject items, eventGroup, characterText, newIcon, popup, cheatPanel;
 
-    static FieldInfo Field(Type t, string name) =>
-        t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) ?? Field(t.BaseType, name);
-
-    /// <summary>Sets a serialized field as the inspector would.</summary>
-    static T Set<T>(T target, string field, object value)
-    {
-        Field(target.GetType(), field).SetValue(target, value);
-        return target;
-    }
-
     static GameObject Node(string name, Transform parent, bool active = true)
     {
         var go = new GameObject(name);

@@ -37,19 +37,6 @@ public class PortraitTests : HostTest
     static Sprite Blank(string name) =>
         Sprite.Create(new Texture2D(60, 90) { name = name }, new Rect(0, 0, 60, 90), new Vector2(0.5f, 0.5f));
 
-    static T Set<T>(T target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-        return target;
-    }
-
-    static GameObject Ui(string name, Transform parent)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     /// <summary>
     /// The lobby (GameController, CheatManager, the cheat window) with character id 1 selected, then the
     /// stage: player, XP, StageController, the portrait with its revive helper, the cheat controller

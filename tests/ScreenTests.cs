@@ -11,19 +11,6 @@ using Xunit;
 /// <summary>The visual-novel screens' parts (jobs 22-30).</summary>
 public class ScreenTests : HostTest
 {
-    /// <summary>Sets a serialized field as the scene's inspector does.</summary>
-    static T Set<T>(T target, string field, object value)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(target, value); return target; }
-        }
-        throw new MissingFieldException(field);
-    }
-
-    class MissingFieldException : System.Exception { public MissingFieldException(string f) : base(f) { } }
-
     static EventSystem Events() => new GameObject("EventSystem").AddComponent<EventSystem>();
 
     [Fact]

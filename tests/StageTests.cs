@@ -39,23 +39,6 @@ public class StageTests : HostTest
         prefabs.SetActive(false);
     }
 
-    static T Set<T>(T target, string field, object value)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(target, value); return target; }
-        }
-        throw new MissingFieldException(field);
-    }
-
-    static GameObject Ui(string name, Transform parent = null)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        if (parent != null) go.transform.SetParent(parent, false);
-        return go;
-    }
-
     GameObject Prefab(string name, Type[] components)
     {
         var go = new GameObject(name, components);

@@ -78,9 +78,17 @@ namespace UnityEngine
                 for (var t = type; t != null && t != typeof(object); t = t.BaseType)
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized && !f.IsInitOnly
-                            && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+                            && Serializable(f.FieldType))
                             members.Add(f);
                 return members;
+            }
+
+            /// <summary>Values, strings, enums, [Serializable] types, and arrays and lists of them.</summary>
+            private static bool Serializable(Type t)
+            {
+                if (t.IsArray) return Serializable(t.GetElementType());
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
+                return t.IsPrimitive || t.IsEnum || t == typeof(string) || !t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false);
             }
 
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)

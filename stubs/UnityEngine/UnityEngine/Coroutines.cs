@@ -25,7 +25,6 @@ namespace UnityEngine
             {
                 case WaitForSeconds _: return Time.time >= resumeAt - 1e-5f;
                 case Coroutine c: return c.done;
-                case CustomYieldInstruction cy: return !cy.keepWaiting;
                 default: return true;
             }
         }

@@ -224,14 +224,19 @@ namespace UnityEngine
                 bool more;
                 try { more = co.routine.MoveNext(); }
                 catch (Exception e) { Debug.LogException(e); more = false; }
-                if (!more || co.done) { co.done = true; return; }
+                if (!more || co.done)
+                {
+                    co.done = true;
+                    // A routine waiting on this one goes on in the same frame, as in Unity.
+                    foreach (var waiting in coroutines.Where(w => w.waitingOn == co && !w.done).ToList()) Advance(waiting);
+                    return;
+                }
                 var y = co.routine.Current;
                 co.frame = Time.frameCount;
                 if (y is IEnumerator nested) y = StartCoroutine(co.owner, nested);
                 if (y is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
                 co.waitingOn = y;
                 if (y is Coroutine inner && inner.done) continue;
-                if (y is CustomYieldInstruction cy && !cy.keepWaiting) { co.waitingOn = null; }
                 return;
             }
         }

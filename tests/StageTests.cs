@@ -75,11 +75,12 @@ public class StageTests : HostTest
         var go = EnemyPrefab<QueenWaspBehavior>("Queen Wasp");
         var stinger = Prefab("Stinger", new[] { typeof(WaspProjectileBehavior) });
         var wasp = go.GetComponent<QueenWaspBehavior>();
-        Set(wasp, "animator", go.AddComponent<Animator>());
         Set(wasp, "projectilePrefab", stinger);
+        // The animator sits with the events handler: Unity sends a clip's events to the animator's object.
         var events = new GameObject("Sprite").AddComponent<QueenWaspEventsHandler>();
         events.transform.SetParent(go.transform);
         Set(events, "queenWasp", wasp);
+        Set(wasp, "animator", events.gameObject.AddComponent<Animator>());
         return go;
     }
 
@@ -293,8 +294,9 @@ public class StageTests : HostTest
         Set(wasp, "speed", 0f);
 
         Host.Run(3.1f);
-        Assert.True(wasp.GetComponent<Animator>().IsTriggerSet(Animator.StringToHash("Shoot")));
-        wasp.transform.Find("Sprite").gameObject.SendMessage("Shoot");
+        var animator = wasp.GetComponentInChildren<Animator>();
+        Assert.True(animator.IsTriggerSet(Animator.StringToHash("Shoot")));
+        animator.gameObject.SendMessage("Shoot");
         Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<WaspProjectileBehavior>().Length);
 
         // Only the middle stinger flies at the player.

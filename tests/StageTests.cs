@@ -392,6 +392,21 @@ public class StageTests : HostTest
         Assert.Equal(1f, Time.timeScale);
     }
 
+    // Job 47: a card of an ability already taken levels it up; at its last level it is offered no more.
+    [Fact]
+    public void ACardOfATakenAbilityLevelsItUp()
+    {
+        Build();
+        foreach (var a in abilities) StageController.AbilityManager.AddAbility(a, 0);
+        experience.AddXP(10);
+        Host.Run(0.6f);
+        var chosen = Cards()[0].Data;
+        EventSystem.current.Click(Cards()[0].gameObject);
+
+        Assert.Equal(1, GameController.SaveManager.GetSave<AbilitiesSave>("Abilities Save").GetAbilityLevel(chosen.AbilityType));
+        Assert.DoesNotContain(chosen, StageController.AbilityManager.GetRandomLevelUpAbilities(4));
+    }
+
     // Job 47: reroll deals new cards and skip closes the window; together they have 3 uses per stage.
     [Fact]
     public void RerollAndSkipUseUpTheirCount()

@@ -75,11 +75,12 @@ public class StageTests : HostTest
         var go = EnemyPrefab<QueenWaspBehavior>("Queen Wasp");
         var stinger = Prefab("Stinger", new[] { typeof(WaspProjectileBehavior) });
         var wasp = go.GetComponent<QueenWaspBehavior>();
-        Set(wasp, "animator", go.AddComponent<Animator>());
         Set(wasp, "projectilePrefab", stinger);
+        // The animator sits with the events handler: Unity sends a clip's events to the animator's object.
         var events = new GameObject("Sprite").AddComponent<QueenWaspEventsHandler>();
         events.transform.SetParent(go.transform);
         Set(events, "queenWasp", wasp);
+        Set(wasp, "animator", events.gameObject.AddComponent<Animator>());
         return go;
     }
 
@@ -293,8 +294,9 @@ public class StageTests : HostTest
         Set(wasp, "speed", 0f);
 
         Host.Run(3.1f);
-        Assert.True(wasp.GetComponent<Animator>().IsTriggerSet(Animator.StringToHash("Shoot")));
-        wasp.transform.Find("Sprite").gameObject.SendMessage("Shoot");
+        var animator = wasp.GetComponentInChildren<Animator>();
+        Assert.True(animator.IsTriggerSet(Animator.StringToHash("Shoot")));
+        animator.gameObject.SendMessage("Shoot");
         Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<WaspProjectileBehavior>().Length);
 
         // Only the middle stinger flies at the player.
@@ -388,6 +390,21 @@ public class StageTests : HostTest
         Host.Run(0.4f);
         Assert.False(window.gameObject.activeSelf);
         Assert.Equal(1f, Time.timeScale);
+    }
+
+    // Job 47: a card of an ability already taken levels it up; at its last level it is offered no more.
+    [Fact]
+    public void ACardOfATakenAbilityLevelsItUp()
+    {
+        Build();
+        foreach (var a in abilities) StageController.AbilityManager.AddAbility(a, 0);
+        experience.AddXP(10);
+        Host.Run(0.6f);
+        var chosen = Cards()[0].Data;
+        EventSystem.current.Click(Cards()[0].gameObject);
+
+        Assert.Equal(1, GameController.SaveManager.GetSave<AbilitiesSave>("Abilities Save").GetAbilityLevel(chosen.AbilityType));
+        Assert.DoesNotContain(chosen, StageController.AbilityManager.GetRandomLevelUpAbilities(4));
     }
 
     // Job 47: reroll deals new cards and skip closes the window; together they have 3 uses per stage.

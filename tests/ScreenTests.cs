@@ -84,10 +84,11 @@ public class ScreenTests : HostTest
         Set(gif, "loop", false);
         Host.Run(0.2f);
         Assert.Equal("f2", sr.sprite.name);
+        var last = sr.sprite;
         gif.stop = false;
         gif.gif = Frames(3);
         Host.Run(0.2f);
-        Assert.Equal("f2", sr.sprite.name);
+        Assert.Same(last, sr.sprite);
     }
 
     static ClickToExit ExitButton(string name, bool exits, bool toggleable)

@@ -107,10 +107,11 @@ public class MovieTests : HostTest
         Host.Step();
         Assert.Equal(0f, Player.playbackSpeed);
 
+        Row(engine, "MovieResume");
         Row(engine, "MovieStop");
-        Input.Press(KeyCode.LeftArrow);
+        Input.Press(KeyCode.UpArrow);
         Host.Step();
-        Assert.Null(Player.clip);
+        Assert.Equal(1f, Player.playbackSpeed);
     }
 
     [Fact]

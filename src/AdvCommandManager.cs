@@ -65,6 +65,12 @@ public class AdvCommandManager : MonoBehaviour
             case "Talk": return TalkCommands.Wait(engine, command);
             case "ActiveCharMirror": return ActiveCharMirrorCommands.Wait(engine, command);
             case "AddAllCharacter": return AddAllCharacterCommands.Wait(engine, command);
+            case "MovieStart":
+            case "MovieStop":
+            case "MoviePause":
+            case "MovieResume":
+            case "MovieSpeed":
+            case "MovieVolume": return MovieCommands.Wait(engine, command);
             default: return false;
         }
     }

@@ -98,7 +98,6 @@ public class ScreenTests : HostTest
         var button = go.AddComponent<ClickToExit>();
         Set(button, "exitToMainMenu", exits);
         Set(button, "isToggleable", toggleable);
-        Set(button, "onSelectAction", new UnityEngine.Events.UnityEvent());
         return button;
     }
 

@@ -5,10 +5,16 @@ using Xunit;
 /// <summary>The read history: created at the first scene load, asked by CheckScenario rows, kept across runs.</summary>
 public class ReadHistoryTests : CommandTest
 {
+    static void LoadTitle()
+    {
+        Host.RegisterScene("Title", () => { });
+        Host.LoadScene("Title");
+    }
+
     [Fact]
     public void CheckScenarioWritesWhetherTheKeyWasRead()
     {
-        Host.LoadScene("Title");
+        LoadTitle();
         GlobalReadHistory.Instance.MarkRead("bg|t1|L_1|h");
         var engine = Engine("既読,Bool,False", "既読数,Int,5", "今のラベル,String,L_1");
         Row(engine, "CheckScenario", "bg", "t1", "今のラベル", "h", "既読");
@@ -20,7 +26,7 @@ public class ReadHistoryTests : CommandTest
     [Fact]
     public void CheckScenarioWithoutAReturnParamLogsAnErrorAndIsNotDispatchedFurther()
     {
-        Host.LoadScene("Title");
+        LoadTitle();
         var engine = Engine();
         Row(engine, "CheckScenario", "bg", "t1", "L", "h", "");
         Assert.True(Logged(LogType.Error, "Return param name is empty"));
@@ -30,14 +36,14 @@ public class ReadHistoryTests : CommandTest
     [Fact]
     public void ReadKeysAreReadBackByANewHistoryAfterARestartAndClearAllIsKept()
     {
-        Host.LoadScene("Title");
+        LoadTitle();
         GlobalReadHistory.Instance.MarkRead("a|b|c|d");
         Restart();
-        Host.LoadScene("Title");
+        LoadTitle();
         Assert.True(GlobalReadHistory.Instance.IsRead("a|b|c|d"));
         GlobalReadHistory.Instance.ClearAll();
         Restart();
-        Host.LoadScene("Title");
+        LoadTitle();
         Assert.False(GlobalReadHistory.Instance.IsRead("a|b|c|d"));
     }
 }

@@ -34,11 +34,16 @@ namespace UnityEngine
         /// <summary>Loads a scene: the first load also runs the [RuntimeInitializeOnLoadMethod] methods.</summary>
         public static void LoadScene(string name)
         {
+            if (!scenes.TryGetValue(name, out var build))
+            {
+                Debug.LogError($"Scene '{name}' couldn't be loaded because it has not been registered by the host");
+                return;
+            }
             foreach (var go in objects.Where(g => g.transform.parent == null && !g.transform.root.gameObject.dontDestroy).ToList())
                 DestroyNow(go);
             SceneManager.active = name;
             if (!initialized) RunInitializers(RuntimeInitializeLoadType.BeforeSceneLoad);
-            if (scenes.TryGetValue(name, out var build)) build();
+            build();
             if (!initialized) { initialized = true; RunInitializers(RuntimeInitializeLoadType.AfterSceneLoad); }
         }
 

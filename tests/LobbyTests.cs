@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using JalreTor;
 using JalreTor.Save;
 using JalreTor.UI;

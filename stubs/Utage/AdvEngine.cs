@@ -104,13 +104,11 @@ namespace Utage
     {
         public string JumpLabel { get; }
         public string CalledLabel { get; }
-        public int CommandIndex { get; }
 
         public SubRoutineInfo(AdvEngine engine, string jumpLabel, string calledLabel, int commandIndex)
         {
             JumpLabel = jumpLabel;
             CalledLabel = calledLabel;
-            CommandIndex = commandIndex;
         }
     }
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using UnityEngine;
 using Utage;
 using Xunit;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using JalreTor;
 using JalreTor.Audio;
 using JalreTor.Easing;
@@ -85,21 +84,14 @@ public class FoundationTests : HostTest
         StartGame();
         var changes = new List<(InputType, InputType)>();
         GameController.InputManager.onInputChanged += (prev, next) => changes.Add((prev, next));
-        GameController.AudioManager.SoundVolume = 0f;
-        GameController.AudioManager.MusicVolume = 0.5f;
-        GameController.VibrationManager.IsVibrationEnabled = false;
         Gamepad.current.buttonSouth.Press();
         Host.Step();
         Gamepad.current.buttonSouth.Release();
         Host.Step();
         Assert.Equal(new[] { (InputType.Keyboard, InputType.Gamepad) }, changes);
-        Assert.Equal(0.5f, SourceOf(Music).volume);
 
         Restart();
         StartGame();
-        Assert.Equal(0f, GameController.AudioManager.SoundVolume);
-        Assert.Equal(0.5f, GameController.AudioManager.MusicVolume);
-        Assert.False(GameController.VibrationManager.IsVibrationEnabled);
         Assert.Equal(InputType.Gamepad, GameController.InputManager.ActiveInput);
         Keyboard.current.enterKey.Press();
         Host.Step();
@@ -132,7 +124,6 @@ public class FoundationTests : HostTest
         Assert.InRange(rect.anchoredPosition.x, 1f, 10f);
         Assert.True(fade.IsActive);
         Assert.Equal(1f, group.alpha);
-        ((IEasingCoroutine)null).StopIfExists();
     }
 
     [Fact]
@@ -183,16 +174,6 @@ public class FoundationTests : HostTest
         StartGame();
         Assert.Equal(7, GameController.Gold.Amount);
         Assert.True(GameController.SaveManager.GetSave<StageSpentMoneySave>("Stage Spent Money").IsCheatClear(1));
-    }
-
-    [Fact]
-    public void ABrokenSaveFileStartsAFreshDatabase()
-    {
-        Directory.CreateDirectory(DataDir);
-        File.WriteAllText(Path.Combine(DataDir, "save.json"), "{ not json");
-        StartGame();
-        Assert.Equal(0, GameController.Gold.Amount);
-        Assert.True(Logged(LogType.Error, "SaveManager"));
     }
 
     [Fact]

@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using JalreTor;
-using JalreTor.Save;
 using JalreTor.UI;
 using TMPro;
 using UnityEngine;

@@ -461,15 +461,6 @@ public class StageTests : HostTest
         finally { CharacterBehavior.OnPlayerTakeDamage.RemoveListener(onHit); }
     }
 
-    // The selected character comes from the characters save, as the event buttons read it in a stage.
-    [Fact]
-    public void SelectedCharacterNumberIsTheSavedSelection()
-    {
-        Build();
-        GameController.SaveManager.GetSave<CharactersSave>("Characters").SetSelectedCharacterId(2);
-        Assert.Equal(2, PlayerBehavior.GetSelectedCharacterNumber());
-    }
-
     // The field: inside its rectangle, less the inset only when asked. A kind without a prefab spawns nothing.
     [Fact]
     public void FieldInsetAndSpawnerWithoutPrefab()

@@ -48,7 +48,6 @@ namespace Utage
 
         public bool TrySetParameter(string key, bool value) => TrySet(key, value);
         public bool TrySetParameter(string key, int value) => TrySet(key, value);
-        public bool TrySetParameter(string key, float value) => TrySet(key, value);
         public bool TrySetParameter(string key, string value) => TrySet(key, value);
 
         private void Set(string key, object value)
@@ -61,7 +60,7 @@ namespace Utage
         public void SetParameterString(string key, string value) => Set(key, value);
     }
 
-    public enum AdvColumnName { Command, Arg1, Arg2, Arg3, Arg4, Arg5, Arg6 }
+    public enum AdvColumnName { Arg1, Arg2, Arg3, Arg4, Arg5, Arg6 }
 
     /// <summary>A SendMessage row: Name is the Arg1 cell; Arg2..Arg6 are the free cells.</summary>
     public class AdvCommandSendMessage

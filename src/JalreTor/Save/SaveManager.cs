@@ -30,19 +30,10 @@ namespace JalreTor.Save
             database = null;
             if (File.Exists(SavePath))
             {
-                try
-                {
-                    database = JsonUtility.FromJson<SaveDatabase>(File.ReadAllText(SavePath));
-                }
-                catch (Exception e)
-                {
-                    // A broken file is not overwritten until the next Save, so it can still be
-                    // looked at.
-                    Debug.LogError($"SaveManager: セーブファイルを読み込めません: {e.Message}");
-                }
+                database = JsonUtility.FromJson<SaveDatabase>(File.ReadAllText(SavePath));
             }
 
-            // No file, an empty one or a broken one all start a fresh database.
+            // No file or an empty one starts a fresh database.
             if (database == null)
             {
                 database = new SaveDatabase();

@@ -9,7 +9,7 @@ namespace TMPro
     /// <summary>A text field: focused by ActivateInputField, the edit ends (onEndEdit) when it loses the selection.</summary>
     public class TMP_InputField : Selectable
     {
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
+        public enum LineType { SingleLine, MultiLineNewline = 2 }
 
         [Serializable]
         public class SubmitEvent : UnityEvent<string> { }

@@ -44,7 +44,6 @@ namespace UnityEngine.InputSystem.Controls
     {
         private Vector2 value;
         public Vector2Control(string name) : base(name) { }
-        public Vector2 ReadValue() => value;
         internal override object Value => value;
         public override bool IsActuated() => value.sqrMagnitude > 0f;
         /// <summary>Host: sets the value (a stick pushed, or let go with zero).</summary>

@@ -18,7 +18,6 @@ namespace UnityEngine.SceneManagement
         public static int sceneCountInBuildSettings => Host.SceneNames.Count();
         public static Scene GetActiveScene() => new Scene(active);
         public static void LoadScene(string sceneName) => Host.LoadScene(sceneName);
-        public static void LoadScene(int buildIndex) => Host.LoadScene(Host.SceneNames.ElementAt(buildIndex));
     }
 
     public static class SceneUtility

@@ -6,9 +6,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Video
 {
-    public enum VideoRenderMode { CameraFarPlane, CameraNearPlane, RenderTexture, MaterialOverride, APIOnly }
-    public enum VideoAudioOutputMode { None, AudioSource, Direct, APIOnly }
-    public enum VideoAspectRatio { NoScaling, FitVertically, FitHorizontally, FitInside, FitOutside, Stretch }
+    public enum VideoRenderMode { RenderTexture = 2, MaterialOverride }
+    public enum VideoAudioOutputMode { None, AudioSource, Direct }
+    public enum VideoAspectRatio { FitHorizontally = 2, FitInside }
 
     public sealed class VideoPlayer : Behaviour
     {
@@ -61,7 +61,6 @@ namespace UnityEngine.Video
             Prepare();
         }
 
-        public void Pause() { if (playing) paused = true; }
         public void Stop() { playing = paused = prepared = preparing = false; time = 0; }
 
         public void EnableAudioTrack(ushort trackIndex, bool enabled) => tracks[trackIndex] = enabled;

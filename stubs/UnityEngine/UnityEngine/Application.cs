@@ -8,7 +8,7 @@ using Newtonsoft.Json.Serialization;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { WindowsPlayer, OSXPlayer, LinuxPlayer, WindowsEditor, OSXEditor, LinuxEditor, Android, IPhonePlayer, WebGLPlayer }
+    public enum RuntimePlatform { LinuxPlayer, Android, IPhonePlayer, WebGLPlayer }
 
     public static class Application
     {
@@ -118,14 +118,11 @@ namespace UnityEngine
         public static string ToJson(object obj, bool prettyPrint) =>
             obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
         public static T FromJson<T>(string json) => string.IsNullOrEmpty(json) ? default : JsonConvert.DeserializeObject<T>(json, settings);
-        public static object FromJson(string json, Type type) => string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject(json, type, settings);
         public static void FromJsonOverwrite(string json, object target) { if (!string.IsNullOrEmpty(json)) JsonConvert.PopulateObject(json, target, settings); }
     }
 
     public static class Resources
     {
-        public static Object Load(string path) => Host.LoadAsset(path, null);
-        public static Object Load(string path, Type type) => Host.LoadAsset(path, type);
         public static T Load<T>(string path) where T : Object => Host.LoadAsset(path, typeof(T)) as T;
     }
 }

@@ -49,9 +49,6 @@ namespace UnityEngine
             if (p == over) p.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
         }
 
-        /// <summary>Host: a whole click on target.</summary>
-        public static void Click(GameObject target) { MoveOver(target); Down(); Up(); }
-
         internal static void Reset() { over = pressed = null; }
     }
 }

@@ -2,7 +2,7 @@
 // CapsuleCollider2D): not the project's own code. Shapes only; there is no physics step.
 namespace UnityEngine
 {
-    public enum CapsuleDirection2D { Vertical, Horizontal }
+    public enum CapsuleDirection2D { Vertical }
 
     public class Collider2D : Behaviour
     {

@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine (RectTransformUtility): not the project's own code. A minimal
-// version written by issue3 for GlobalScrollView; issue7 owns this type.
+// Stand-in for the Unity engine (RectTransformUtility): not the project's own code.
 namespace UnityEngine
 {
     public static class RectTransformUtility

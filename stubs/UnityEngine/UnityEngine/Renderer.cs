@@ -2,7 +2,7 @@
 // is drawn; a renderer keeps what it would draw with.
 namespace UnityEngine
 {
-    public enum SpriteDrawMode { Simple, Sliced, Tiled }
+    public enum SpriteDrawMode { Tiled = 2 }
 
     public class Renderer : Component
     {

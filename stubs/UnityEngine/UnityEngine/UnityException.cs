@@ -6,7 +6,5 @@ namespace UnityEngine
     /// <summary>What the engine throws on a misuse, e.g. comparing with a tag that is not defined.</summary>
     public class UnityException : Exception
     {
-        public UnityException() { }
-        public UnityException(string message) : base(message) { }
     }
 }

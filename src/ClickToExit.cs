@@ -60,7 +60,7 @@ public class ClickToExit : MonoBehaviour
 
     private bool isMousePressed = false;
     private bool isHovering = false;
-    private bool focusSetThisFrame = false; // そのフレームでフォーカスが設定されたかどうか
+    private int focusSetFrame = -1; // フォーカスが設定されたフレーム（そのフレームのキー入力は無視する）
     private bool focusSetByMouse = false; // フォーカスがマウスによって設定されたかどうか
 
     // 3D用のプロパティ
@@ -152,9 +152,6 @@ public class ClickToExit : MonoBehaviour
 
     private void Update()
     {
-        // フォーカス設定フラグをリセット
-        focusSetThisFrame = false;
-
         // 矢印キー入力をチェック
         float horizontal = Input.GetAxisRaw("Horizontal");
         float vertical = Input.GetAxisRaw("Vertical");
@@ -268,7 +265,7 @@ public class ClickToExit : MonoBehaviour
                     allButtons[0].SetFocus(true, false);
                     // The newly focused button will ignore this frame's key press. The other
                     // buttons see focusedButton as non-null and skip this block.
-                    allButtons[0].focusSetThisFrame = true;
+                    allButtons[0].focusSetFrame = Time.frameCount;
                     Debug.Log("キー入力によりフォーカスが設定されました。");
 
                     // アナログスティック値を保存
@@ -289,7 +286,7 @@ public class ClickToExit : MonoBehaviour
                 if (allButtons.Length > 0)
                 {
                     allButtons[0].SetFocus(true, false);
-                    allButtons[0].focusSetThisFrame = true;
+                    allButtons[0].focusSetFrame = Time.frameCount;
                     Debug.Log("矢印キー/十字キー/アナログスティックによりフォーカスが設定されました。");
 
                     // アナログスティック値を保存
@@ -306,7 +303,7 @@ public class ClickToExit : MonoBehaviour
                 if (allButtons.Length > 0)
                 {
                     allButtons[0].SetFocus(true, false);
-                    allButtons[0].focusSetThisFrame = true;
+                    allButtons[0].focusSetFrame = Time.frameCount;
                     Debug.Log("ジョイパッド決定ボタンによりフォーカスが設定されました。");
 
                     // アナログスティック値を保存
@@ -331,7 +328,7 @@ public class ClickToExit : MonoBehaviour
         }
 
         // このボタンがフォーカスされている場合の処理
-        if (IsFocused() && !focusSetThisFrame)
+        if (IsFocused() && focusSetFrame != Time.frameCount)
         {
             // 実行キー
             if (Input.GetKeyDown(activationKey) ||
@@ -568,7 +565,7 @@ public class ClickToExit : MonoBehaviour
 
             SetFocus(false, false);
             allButtons[nextIndex].SetFocus(true, false); // キーボードでフォーカス設定
-            allButtons[nextIndex].focusSetThisFrame = true;
+            allButtons[nextIndex].focusSetFrame = Time.frameCount;
 
             Debug.Log("フォーカスが " + (direction > 0 ? "次" : "前") + " のボタン '" + allButtons[nextIndex].gameObject.name + "' に移動しました。");
         }
@@ -759,7 +756,7 @@ public class ClickToExit : MonoBehaviour
         // 状態をリセット
         isMousePressed = false;
         isHovering = false;
-        focusSetThisFrame = false;
+        focusSetFrame = -1;
         focusSetByMouse = false;
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using JalreTor;
+using JalreTor.Save;
 using JalreTor.UI;
 using TMPro;
 using UnityEngine;
@@ -280,6 +281,22 @@ public class LobbyTests : HostTest
         Click(closeCheats);
         Assert.False(cheatPanel.activeSelf);
         Assert.Same(cheatButton.gameObject, Selected);
+    }
+
+    // Job 34: with a GameCheatController in the scene, Add Money goes through its handler, which saves.
+    [Fact]
+    public void AddMoneyWithTheCheatControllerIsSavedForTheNextRun()
+    {
+        StartLobby();
+        new GameObject("Cheats").AddComponent<GameCheatController>();
+        Click(settingsButton);
+        Click(cheatButton);
+        int gold = GameController.Gold.Amount;
+        Click(addMoney);
+        Assert.Equal(gold + 10000, GameController.Gold.Amount);
+
+        Restart();
+        Assert.Equal(gold + 10000, new SaveManager().GetSave<CurrencySave>("gold").Amount);
     }
 
     [Fact]

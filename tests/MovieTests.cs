@@ -114,6 +114,22 @@ public class MovieTests : HostTest
         Assert.Equal(1f, Player.playbackSpeed);
     }
 
+    // Job 17: the raw axis is the stick's own value, so a light push stays under the 0.5 threshold.
+    [Fact]
+    public void OnlyAStickPushedPastHalfWayChangesTheSpeed()
+    {
+        LoadHome("VOICE01");
+        Row(engine, "MovieStart", "VOICE01");
+        Host.Run(0.1f);
+
+        Input.SetAxis("Vertical", 0.3f);
+        Host.Step();
+        Assert.Equal(1f, Player.playbackSpeed);
+        Input.SetAxis("Vertical", 0.8f);
+        Host.Step();
+        Assert.Equal(1.1f, Player.playbackSpeed, 3);
+    }
+
     [Fact]
     public void StartFailsWithoutClipOrTarget()
     {

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using JalreTor;
 using JalreTor.Abilities;
 using JalreTor.Abilities.UI;
-using JalreTor.Save;
 using JalreTor.UI;
 using UnityEngine;
 using UnityEngine.Playables;
@@ -288,19 +286,5 @@ public class PortraitTests : HostTest
         Assert.Equal(0f, Time.timeScale);
         Assert.False(healthbar.IsZero);
         Assert.Same(normal, standing.sprite);
-    }
-
-    // Job 34: the add-money event (CheatManager declares it; no line of src raises it, so the test
-    // raises it) deposits into the gold and saves it for the next run.
-    [Fact]
-    public void AddMoneyEventDepositsAndSaves()
-    {
-        Build();
-        var raise = (Action<int>)typeof(CheatManager).GetField("OnAddMoney", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-        raise(500);
-        Assert.Equal(500, GameController.Gold.Amount);
-
-        Restart();
-        Assert.Equal(500, new SaveManager().GetSave<CurrencySave>("gold").Amount);
     }
 }

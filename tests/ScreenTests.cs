@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
@@ -163,6 +164,20 @@ public class ScreenTests : HostTest
         Input.Press(KeyCode.JoystickButton0);
         Host.Step();
         Assert.True(menuBuilt);
+    }
+
+    // Job 25: the button that receives the focus ignores the arrow that moved it there.
+    [Fact]
+    public void ClickToExitOneArrowMovesTheFocusOneButton()
+    {
+        var buttons = new[] { ExitButton("A", false, false), ExitButton("B", false, false), ExitButton("C", false, false) };
+        Host.Step();
+        Input.Press(KeyCode.DownArrow);
+        Host.Step();
+        Input.Press(KeyCode.RightArrow);
+        Host.Step();
+        var focused = new Color(0.8f, 0.8f, 1f, 1f);
+        Assert.Equal(new[] { false, true, false }, buttons.Select(b => b.GetComponent<Renderer>().material.color == focused));
     }
 
     AutoFocusTransition Chain(out Button next, out Button down)

@@ -30,6 +30,7 @@ public class StageTests : HostTest
     TMP_Text remainingText;
     Transform cardsHolder;
     readonly List<AbilityData> abilities = new List<AbilityData>();
+    int weapons; // how many of the four abilities are weapons (active abilities)
     readonly TimelineAsset timeline = ScriptableObject.CreateInstance<TimelineAsset>();
 
     public StageTests()
@@ -108,7 +109,7 @@ public class StageTests : HostTest
             var ability = ScriptableObject.CreateInstance<AbilityData>();
             Set(ability, "abilityType", (AbilityType)i);
             Set(ability, "title", "Ability " + i);
-            Set(ability, "isActiveAbility", i < 2);
+            Set(ability, "isActiveAbility", i < weapons);
             Set(ability, "levelsCount", 2);
             abilities.Add(ability);
         }
@@ -371,6 +372,7 @@ public class StageTests : HostTest
     public void LevelUpOpensTheWindowAndACardAddsTheAbility()
     {
         Build();
+        Assert.False(window.gameObject.activeSelf); // no weapons: the stage starts without the weapon choice
         experience.AddXP(10);
         Assert.True(window.gameObject.activeSelf);
         Assert.Equal(0f, Time.timeScale);
@@ -387,6 +389,31 @@ public class StageTests : HostTest
         Assert.Null(GameObject.Find("Preview(Clone)"));
         Assert.Equal(0, card.Data.Level);
 
+        Host.Run(0.4f);
+        Assert.False(window.gameObject.activeSelf);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    // Job 47: a stage with weapons starts with the weapon choice, paused; a level up then waits. A card takes the weapon, and time runs.
+    [Fact]
+    public void TheStageStartsWithTheWeaponChoice()
+    {
+        weapons = 2;
+        Build();
+        Assert.Equal(0f, Time.timeScale);
+        Assert.NotNull(GameObject.Find("Weapon Select"));
+        Assert.Equal(new[] { abilities[0], abilities[1] }, Cards().Select(c => c.Data).OrderBy(a => a.Title));
+        experience.AddXP(10);
+        Assert.Null(GameObject.Find("Level Up"));
+
+        Host.Run(0.6f);
+        var weapon = Cards()[0].Data;
+        EventSystem.current.Click(Cards()[0].gameObject);
+        Host.Run(0.4f);
+        Assert.True(StageController.AbilityManager.IsAbilityAquired(weapon.AbilityType));
+        Assert.NotNull(GameObject.Find("Level Up"));
+        Host.Run(0.6f);
+        EventSystem.current.Click(skip.gameObject);
         Host.Run(0.4f);
         Assert.False(window.gameObject.activeSelf);
         Assert.Equal(1f, Time.timeScale);
@@ -480,6 +507,7 @@ public class StageTests : HostTest
     [Fact]
     public void AbilityOffersFollowLevelsAndKinds()
     {
+        weapons = 2;
         Build();
         Set(abilities[3], "isEndgameAbility", true);
         var manager = StageController.AbilityManager;

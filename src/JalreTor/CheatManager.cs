@@ -185,7 +185,15 @@ namespace JalreTor
             // Inspector edits skip the MoneyToAdd clamp, so non-positive values are filtered here.
             if (moneyToAdd > 0)
             {
-                GameController.SaveManager.GetSave<CurrencySave>("gold").Deposit(moneyToAdd);
+                // A listener (GameCheatController) deposits and saves; without one, deposit here.
+                if (OnAddMoney != null)
+                {
+                    OnAddMoney(moneyToAdd);
+                }
+                else
+                {
+                    GameController.SaveManager.GetSave<CurrencySave>("gold").Deposit(moneyToAdd);
+                }
             }
         }
         
@@ -197,7 +205,14 @@ namespace JalreTor
         {
             if (amount > 0)
             {
-                GameController.SaveManager.GetSave<CurrencySave>("gold").Deposit(amount);
+                if (OnAddMoney != null)
+                {
+                    OnAddMoney(amount);
+                }
+                else
+                {
+                    GameController.SaveManager.GetSave<CurrencySave>("gold").Deposit(amount);
+                }
             }
         }
         

@@ -7,8 +7,8 @@ namespace JalreTor
 {
     /// <summary>
     /// The stage's controller. It hands out the field, the spawner and the ability manager to the
-    /// waves and enemies, and opens the abilities window on each level up. When the player dies it
-    /// pauses the game and shows the stage failed screen.
+    /// waves and enemies, and opens the abilities window with the weapon choice at the start and on
+    /// each level up. When the player dies it pauses the game and shows the stage failed screen.
     /// </summary>
     public class StageController : MonoBehaviour
     {
@@ -38,6 +38,19 @@ namespace JalreTor
             abilitiesWindow.onPanelClosed += OnAbilitiesWindowClosed;
             experienceManager.onXpLevelChanged += OnXpLevelChanged;
             if (player != null) player.onPlayerDied += OnPlayerDied;
+        }
+
+        /// <summary>
+        /// The stage starts with the weapon choice, when there are weapons to offer.
+        /// </summary>
+        private void Start()
+        {
+            var weapons = AbilityManager.GetRandomWeaponAbilities(levelUpAbilitiesCount);
+            if (weapons.Count == 0) return;
+
+            isWindowOpen = true;
+            abilitiesWindow.SetData(weapons);
+            abilitiesWindow.Show(false);
         }
 
         private void OnDestroy()

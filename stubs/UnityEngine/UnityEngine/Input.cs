@@ -28,7 +28,7 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
         public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0f;
-        public static float GetAxisRaw(string name) => axes.TryGetValue(name, out var v) ? Mathf.Sign(v) * Mathf.Ceil(Mathf.Abs(v)) : 0f;
+        public static float GetAxisRaw(string name) => GetAxis(name);
 
         internal static void EndFrame() { down.Clear(); inputString = ""; }
         internal static void Reset() { EndFrame(); axes.Clear(); mousePosition = Vector3.zero; }

@@ -34,10 +34,12 @@ public class AutoFocusTransition : Selectable
             // フォールバック：手動でInputActionを作成
             var inputActionMap = new InputActionMap("UI");
             moveAction = inputActionMap.AddAction("Navigate", binding: "<Gamepad>/leftStick");
-            moveAction.AddBinding("<Keyboard>/leftArrow");
-            moveAction.AddBinding("<Keyboard>/rightArrow");
-            moveAction.AddBinding("<Keyboard>/upArrow");
-            moveAction.AddBinding("<Keyboard>/downArrow");
+            // 矢印キーは1キーずつではVector2として読めないため、2Dベクトルのコンポジットにまとめる
+            moveAction.AddCompositeBinding("2DVector")
+                .With("Left", "<Keyboard>/leftArrow")
+                .With("Right", "<Keyboard>/rightArrow")
+                .With("Up", "<Keyboard>/upArrow")
+                .With("Down", "<Keyboard>/downArrow");
             moveAction.Enable();
         }
     }
@@ -81,66 +83,72 @@ public class AutoFocusTransition : Selectable
     {
         isAutoTransitioning = true;
 
-        yield return new WaitForSeconds(autoTransitionDelay);
-
-        Selectable targetSelectable = DetermineNextFocus();
-
-        if (targetSelectable != null)
+        // 例外や非アクティブ化で中断されても、次の選択で再び遷移できるようにフラグを戻す
+        try
         {
-            if (showDebugLog)
-            {
-                Debug.Log($"自動的に '{targetSelectable.gameObject.name}' にフォーカスを移動します");
-                Debug.Log($"移動先の状態: アクティブ={targetSelectable.gameObject.activeInHierarchy}, インタラクト可能={targetSelectable.interactable}");
-            }
+            yield return new WaitForSeconds(autoTransitionDelay);
 
-            GameObject currentSelected = EventSystem.current.currentSelectedGameObject;
-            if (showDebugLog)
-            {
-                Debug.Log($"移動前の選択オブジェクト: {(currentSelected != null ? currentSelected.name : "null")}");
-            }
+            Selectable targetSelectable = DetermineNextFocus();
 
-            if (targetSelectable.gameObject.activeInHierarchy && targetSelectable.interactable)
+            if (targetSelectable != null)
             {
-                targetSelectable.Select();
-                EventSystem.current.SetSelectedGameObject(targetSelectable.gameObject);
-                
-                yield return new WaitForEndOfFrame();
-                GameObject afterSelected = EventSystem.current.currentSelectedGameObject;
                 if (showDebugLog)
                 {
-                    Debug.Log($"移動後の選択オブジェクト: {(afterSelected != null ? afterSelected.name : "null")}");
-                    Debug.Log($"フォーカス移動成功: {afterSelected == targetSelectable.gameObject}");
+                    Debug.Log($"自動的に '{targetSelectable.gameObject.name}' にフォーカスを移動します");
+                    Debug.Log($"移動先の状態: アクティブ={targetSelectable.gameObject.activeInHierarchy}, インタラクト可能={targetSelectable.interactable}");
                 }
+
+                GameObject currentSelected = EventSystem.current.currentSelectedGameObject;
+                if (showDebugLog)
+                {
+                    Debug.Log($"移動前の選択オブジェクト: {(currentSelected != null ? currentSelected.name : "null")}");
+                }
+
+                if (targetSelectable.gameObject.activeInHierarchy && targetSelectable.interactable)
+                {
+                    targetSelectable.Select();
+                    EventSystem.current.SetSelectedGameObject(targetSelectable.gameObject);
                 
-                if (afterSelected != targetSelectable.gameObject)
+                    yield return new WaitForEndOfFrame();
+                    GameObject afterSelected = EventSystem.current.currentSelectedGameObject;
+                    if (showDebugLog)
+                    {
+                        Debug.Log($"移動後の選択オブジェクト: {(afterSelected != null ? afterSelected.name : "null")}");
+                        Debug.Log($"フォーカス移動成功: {afterSelected == targetSelectable.gameObject}");
+                    }
+                
+                    if (afterSelected != targetSelectable.gameObject)
+                    {
+                        if (showDebugLog)
+                        {
+                            Debug.LogWarning($"フォーカス移動が失敗しました。再試行します...");
+                        }
+                    
+                        yield return new WaitForSeconds(0.1f);
+                        targetSelectable.OnSelect(null);
+                        EventSystem.current.SetSelectedGameObject(targetSelectable.gameObject);
+                    }
+                }
+                else
                 {
                     if (showDebugLog)
                     {
-                        Debug.LogWarning($"フォーカス移動が失敗しました。再試行します...");
+                        Debug.LogError($"移動先オブジェクト '{targetSelectable.gameObject.name}' が非アクティブまたは非インタラクト可能です");
                     }
-                    
-                    yield return new WaitForSeconds(0.1f);
-                    targetSelectable.OnSelect(null);
-                    EventSystem.current.SetSelectedGameObject(targetSelectable.gameObject);
                 }
             }
             else
             {
                 if (showDebugLog)
                 {
-                    Debug.LogError($"移動先オブジェクト '{targetSelectable.gameObject.name}' が非アクティブまたは非インタラクト可能です");
+                    Debug.LogWarning("次のフォーカス先が見つかりませんでした");
                 }
             }
         }
-        else
+        finally
         {
-            if (showDebugLog)
-            {
-                Debug.LogWarning("次のフォーカス先が見つかりませんでした");
-            }
+            isAutoTransitioning = false;
         }
-
-        isAutoTransitioning = false;
     }
 
     private Selectable DetermineNextFocus()
@@ -309,6 +317,13 @@ public class AutoFocusTransition : Selectable
     {
         Debug.Log("手動フォーカス移動テストを開始...");
         StartCoroutine(AutoTransitionFocus());
+    }
+
+    protected override void OnDisable()
+    {
+        base.OnDisable();
+        // 非アクティブ化で止まったコルーチンはfinallyを通らないため、ここでもフラグを戻す
+        isAutoTransitioning = false;
     }
 
     protected override void OnDestroy()

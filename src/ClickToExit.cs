@@ -77,13 +77,12 @@ public class ClickToExit : MonoBehaviour
     private static ClickToExit focusedButton = null;
 
     // アナログスティック用の前回値
-    private static float previousHorizontal = 0f;
+    private float previousHorizontal = 0f;
     /// <summary>
-    /// Both values are static and shared by every button, and each button overwrites them at the
-    /// end of its Update. The crossing test therefore compares against the last value any button
-    /// stored.
+    /// Each button keeps its own values and overwrites them at the end of its Update, so the
+    /// crossing test compares against this button's last frame whatever order the buttons run in.
     /// </summary>
-    private static float previousVertical = 0f;
+    private float previousVertical = 0f;
 
     /// <summary>
     /// Every button clears the shared focus in Start, so no button begins focused.
@@ -487,11 +486,8 @@ public class ClickToExit : MonoBehaviour
     {
         if (focused)
         {
-            // 他のボタンからフォーカスを解除
-            if (focusedButton != null && focusedButton != this)
-            {
-                focusedButton.UpdateVisualState();
-            }
+            // 他のボタンからフォーカスを解除（フォーカスを移してから再描画する）
+            ClickToExit previousButton = focusedButton;
 
             if (focusedButton != this)
             {
@@ -502,6 +498,11 @@ public class ClickToExit : MonoBehaviour
             focusedButton = this;
             // Records whether the mouse set the focus; OnMouseExit reads this.
             focusSetByMouse = fromMouse;
+
+            if (previousButton != null && previousButton != this)
+            {
+                previousButton.UpdateVisualState();
+            }
         }
         else
         {

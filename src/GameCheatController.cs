@@ -536,7 +536,8 @@ public class GameCheatController : MonoBehaviour
                 foreach (string screenName in screenNames)
                 {
                     Transform screen = FindUIScreenRecursive(canvas.transform, screenName);
-                    if (screen != null && !screen.name.ToLower().Contains("complete"))
+                    // 完了画面そのものも、それを含む親（キャンバスなど）も隠さない
+                    if (screen != null && FindUIScreenRecursive(screen, "complete") == null)
                     {
                         // Try CanvasGroup first, then SetActive
                         CanvasGroup canvasGroup = screen.GetComponent<CanvasGroup>();

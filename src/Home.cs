@@ -238,11 +238,12 @@ public class Home : MonoBehaviour
                     break;
                 }
             }
-
-            if (InputUtil.IsMouseRightButtonDown())
-            {
-                engine.JumpScenario("Menu");
-            }
         }//終了
+
+        // 右クリックはカウンターが変わらないフレームでも受け付ける
+        if (InputUtil.IsMouseRightButtonDown())
+        {
+            engine.JumpScenario("Menu");
+        }
     }
 }

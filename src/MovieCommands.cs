@@ -544,12 +544,15 @@ public static class MovieCommands
     ///  - "res:" で始まる場合：それ以降を Resources のパスとして扱う（例: res:TS/Movie/BIGout.webm）
     ///      → dir は末尾のファイル名を除いた部分（例: TS/Movie）, baseName はファイル名（拡張子なし）
     ///  - それ以外の場合（サブフォルダ込みの名前）
-    ///      例1: Comp2.mp4          → TS/Movie/Comp2.mp4 を試す（無ければ直接 Resources/Comp2.mp4）
+    ///      例1: Comp2.mp4          → TS/Movie/Comp2 を試す（無ければ直接 Resources/Comp2）
     ///      例2: Sub1/Comp2         → Resources/TS/Movie/Sub1/Comp2 を試す（無ければ直接 Resources/Sub1/Comp2）
     ///      → dir は直接ロードした場合にスラッシュを含むならその位置まで、含まなければ既定 "TS/Movie"
     /// </summary>
     static ResolvedClip ResolveClipAndPath(string spec)
     {
+        // Resources のパスは拡張子を含まない
+        spec = System.IO.Path.ChangeExtension(spec, null);
+
         if (spec.StartsWith("res:", System.StringComparison.OrdinalIgnoreCase))
         {
             string path = spec.Substring(4);

@@ -141,7 +141,8 @@ public class SVR_Event : MonoBehaviour
 
     public void ExecuteEvent()
     {
-        EventStart(eventNo, noCheck);
+        // 解放済みのときだけ押せるボタンは、解放済みチェックで止めずにイベントを開始する
+        EventStart(eventNo, noCheck || (disableButtonWhenLocked && !alwaysInteractable));
     }
 
     // 他のスクリプトから呼び出し可能なメソッド
@@ -370,7 +371,7 @@ public class SVR_Event : MonoBehaviour
     public void DebugPlayerPrefs()
     {
         int selected_character_number = JalreTor.UI.CharactersWindowBehavior.GetSelectedCharacterNumber();
-        int EventNoLoad = ((selected_character_number + 1) * 10) + eventNo;
+        int EventNoLoad = eventNo == 10 ? 2 : eventNo == 11 ? 3 : ((selected_character_number + 1) * 10) + eventNo;
 
         string key = "UnlockedEvent_" + EventNoLoad;
         int value = PlayerPrefs.GetInt(key, -1);
@@ -383,7 +384,7 @@ public class SVR_Event : MonoBehaviour
     public void ForceLockEvent()
     {
         int selected_character_number = JalreTor.UI.CharactersWindowBehavior.GetSelectedCharacterNumber();
-        int eventNoLoad = ((selected_character_number + 1) * 10) + eventNo;
+        int eventNoLoad = eventNo == 10 ? 2 : eventNo == 11 ? 3 : ((selected_character_number + 1) * 10) + eventNo;
 
         PlayerPrefs.DeleteKey("UnlockedEvent_" + eventNoLoad);
         PlayerPrefs.Save();

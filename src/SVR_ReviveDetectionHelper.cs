@@ -91,8 +91,8 @@ public class SVR_ReviveDetectionHelper : MonoBehaviour
                 float currentHealth = GetPlayerCurrentHealth();
                 bool isDead = IsPlayerDead(currentHealth);
                 
-                // 復活検出: 前回死亡していて、今回健康に戻った場合
-                if (wasPlayerDead && !isDead && currentHealth >= reviveHealthThreshold)
+                // 復活検出: 前回死亡していて、今回健康に戻った場合（ヘルスが読めない-1のときは死亡フラグだけで判定）
+                if (wasPlayerDead && !isDead && (currentHealth >= reviveHealthThreshold || currentHealth == -1f))
                 {
                     OnPlayerRevived();
                     wasPlayerDead = false;
@@ -140,8 +140,8 @@ public class SVR_ReviveDetectionHelper : MonoBehaviour
             }
         }
         
-        // フォールバック: ヘルスが0以下の場合を死亡とする
-        return currentHealth <= 0f;
+        // フォールバック: ヘルスが0以下の場合を死亡とする（-1はヘルスが読めないことを示す）
+        return currentHealth <= 0f && currentHealth != -1f;
     }
     
     /// <summary>

@@ -100,6 +100,7 @@ public class SVR_StandingImageManager : MonoBehaviour
     
     // State variables
     private Vector2 originalAnchoredPosition;
+    private Vector2 normalAnchoredPosition; // 通常時の表示位置（オフセット込み）
     private Vector3 originalScale;
     private SVR_CharacterStandingData.CharacterStanding currentCharacterData;
     private bool isDamaged = false;
@@ -145,6 +146,7 @@ public class SVR_StandingImageManager : MonoBehaviour
         }
         
         originalAnchoredPosition = standingImageDisplay.rectTransform.anchoredPosition;
+        normalAnchoredPosition = originalAnchoredPosition;
         originalScale = standingImageDisplay.transform.localScale;
         
         ConnectToExperienceManager();
@@ -620,6 +622,12 @@ public class SVR_StandingImageManager : MonoBehaviour
     {
         if (!enableBackgroundChange || backgroundImageDisplay == null) return;
         
+        // 遷移コルーチンが開始時の色を保持するため、先にアルファ値を設定する
+        float levelUpAlpha = characterData.GetBackgroundAlpha(currentCharacterNumber, false, true);
+        Color bgColor = backgroundImageDisplay.color;
+        bgColor.a = levelUpAlpha;
+        backgroundImageDisplay.color = bgColor;
+        
         Sprite levelUpBackgroundSprite = characterData.GetBackgroundSprite(currentCharacterNumber, false, false, true);
         if (levelUpBackgroundSprite != null)
         {
@@ -629,11 +637,6 @@ public class SVR_StandingImageManager : MonoBehaviour
             }
             backgroundTransitionCoroutine = StartCoroutine(TransitionBackground(levelUpBackgroundSprite));
         }
-        
-        float levelUpAlpha = characterData.GetBackgroundAlpha(currentCharacterNumber, false, true);
-        Color bgColor = backgroundImageDisplay.color;
-        bgColor.a = levelUpAlpha;
-        backgroundImageDisplay.color = bgColor;
     }
     
     private void UpdateFrameForLevelUp()
@@ -906,6 +909,12 @@ public class SVR_StandingImageManager : MonoBehaviour
     {
         if (!enableBackgroundChange || backgroundImageDisplay == null) return;
         
+        // 遷移コルーチンが開始時の色を保持するため、先にアルファ値を設定する
+        float deathAlpha = characterData.GetBackgroundAlpha(currentCharacterNumber, true, false);
+        Color bgColor = backgroundImageDisplay.color;
+        bgColor.a = deathAlpha;
+        backgroundImageDisplay.color = bgColor;
+        
         Sprite deathBackgroundSprite = characterData.GetBackgroundSprite(currentCharacterNumber, false, true, false);
         if (deathBackgroundSprite != null)
         {
@@ -915,11 +924,6 @@ public class SVR_StandingImageManager : MonoBehaviour
             }
             backgroundTransitionCoroutine = StartCoroutine(TransitionBackground(deathBackgroundSprite));
         }
-        
-        float deathAlpha = characterData.GetBackgroundAlpha(currentCharacterNumber, true, false);
-        Color bgColor = backgroundImageDisplay.color;
-        bgColor.a = deathAlpha;
-        backgroundImageDisplay.color = bgColor;
     }
     
     private void UpdateFrameForDeath()
@@ -1216,6 +1220,12 @@ public class SVR_StandingImageManager : MonoBehaviour
     {
         if (!enableBackgroundChange || backgroundImageDisplay == null) return;
         
+        // 遷移コルーチンが開始時の色を保持するため、先にアルファ値を設定する
+        float targetAlpha = characterData.GetBackgroundAlpha(currentCharacterNumber, isDead, isLevelingUp);
+        Color bgColor = backgroundImageDisplay.color;
+        bgColor.a = targetAlpha;
+        backgroundImageDisplay.color = bgColor;
+        
         Sprite backgroundSprite = characterData.GetBackgroundSprite(currentCharacterNumber, isDamaged, isDead, isLevelingUp);
         if (backgroundSprite != null)
         {
@@ -1225,11 +1235,6 @@ public class SVR_StandingImageManager : MonoBehaviour
             }
             backgroundTransitionCoroutine = StartCoroutine(TransitionBackground(backgroundSprite));
         }
-        
-        float targetAlpha = characterData.GetBackgroundAlpha(currentCharacterNumber, isDead, isLevelingUp);
-        Color bgColor = backgroundImageDisplay.color;
-        bgColor.a = targetAlpha;
-        backgroundImageDisplay.color = bgColor;
     }
     
     private IEnumerator TransitionBackground(Sprite newBackground)
@@ -1324,7 +1329,7 @@ public class SVR_StandingImageManager : MonoBehaviour
             
             if (!isDead && !isLevelingUp)
             {
-                originalAnchoredPosition = imageRect.anchoredPosition;
+                normalAnchoredPosition = imageRect.anchoredPosition;
             }
             
             Debug.Log($"Final position: {imageRect.anchoredPosition}, size: {imageRect.sizeDelta}");
@@ -1560,7 +1565,7 @@ public class SVR_StandingImageManager : MonoBehaviour
                 Random.Range(-shakeValue, shakeValue)
             );
             
-            standingImageDisplay.rectTransform.anchoredPosition = originalAnchoredPosition + shakeOffset;
+            standingImageDisplay.rectTransform.anchoredPosition = normalAnchoredPosition + shakeOffset;
             elapsed += Time.unscaledDeltaTime;
             yield return null;
         }
@@ -1591,10 +1596,12 @@ public class SVR_StandingImageManager : MonoBehaviour
         
         Debug.Log("ForceResetToNormalState: Executing normal state reset");
         
-        standingImageDisplay.rectTransform.anchoredPosition = originalAnchoredPosition;
+        standingImageDisplay.rectTransform.anchoredPosition = normalAnchoredPosition;
         isDamaged = false;
         
         SetNormalImage();
+        // レベルアップ・死亡時のサイズから通常時のサイズに戻す
+        AdjustStandingImageSize();
         
         if (enableBackgroundChange && backgroundImageDisplay != null)
         {
@@ -1775,9 +1782,10 @@ public class SVR_StandingImageManager : MonoBehaviour
             }
         }
         
-        if (isDead)
+        // 準備中にダメージやレベルアップの画像に切り替わった場合も動画を表示しない
+        if (isDead || isDamaged || isLevelingUp)
         {
-            Debug.Log("Player died before video start, aborting");
+            Debug.Log("Player died, was damaged or leveled up before video start, aborting");
             yield break;
         }
         

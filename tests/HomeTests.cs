@@ -73,6 +73,10 @@ public class HomeTests : HostTest
         Assert.Equal(1f, SliderValue(2));
         Assert.False(engine.Config.IsSkip);
         Assert.Equal(new[] { "Menu" }, engine.JumpHistory);
+
+        Input.Press(KeyCode.Mouse1); // a frame where no counter changes
+        Host.Step();
+        Assert.Equal(new[] { "Menu", "Menu" }, engine.JumpHistory);
     }
 
     [Fact]
@@ -112,6 +116,7 @@ public class HomeTests : HostTest
     public void MenuRightClickJumpsToBackHome()
     {
         LoadHome(events: 0);
+        GameObject.Find("Home").SetActive(false); // the menu screen replaces the home screen
         new GameObject("Menu").AddComponent<SVR_Buttons_Menu>();
         Host.Step();
         Assert.Empty(engine.JumpHistory);

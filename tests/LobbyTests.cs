@@ -320,6 +320,14 @@ public class LobbyTests : HostTest
         Assert.False(newIcon.activeSelf);
         Click(event1); // already read: it does not start again
         Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
+
+        // A button usable only once its event is unlocked starts it when clicked.
+        SVR_Event.UnlockEvent(12);
+        SVR_Event.UpdateAllEventButtons();
+        Assert.True(event2.interactable);
+        Click(event2);
+        Assert.Equal("TS", SceneManager.GetActiveScene().name);
+        Assert.Equal(12, GameState.Event_no);
     }
 
     [Theory]

@@ -84,7 +84,7 @@ public class MovieTests : HostTest
     public void ArrowKeysChangeSpeedAndClipWhilePlaying()
     {
         LoadHome("VOICE01", "VOICE02");
-        Row(engine, "MovieStart", "VOICE01");
+        Row(engine, "MovieStart", "VOICE01.mp4"); // a file name with its extension
         Host.Run(0.1f);
 
         Input.Press(KeyCode.UpArrow);

@@ -181,6 +181,32 @@ public class PortraitTests : HostTest
         Assert.Equal(1f, standing.transform.localScale.x);
     }
 
+    // Job 32: the portrait applied again keeps its offset and its background's alpha, and after a
+    // level up the normal size comes back.
+    [Fact]
+    public void PortraitKeepsItsOffsetBackgroundAlphaAndSize()
+    {
+        Build();
+        var two = data.characters[1];
+        two.standingImageOffset = new Vector2(10, 0);
+        two.backgroundSprite = Blank("Background");
+        two.backgroundAlpha = 0.5f;
+        two.levelUpImageScale = 0.5f;
+        portrait.backgroundImageDisplay = Ui("Background", portrait.transform).AddComponent<Image>();
+        portrait.UpdateCharacterFromMonsterSurvivors();
+        Host.Run(0.5f);
+        Assert.Equal(0.5f, portrait.backgroundImageDisplay.color.a);
+        portrait.UpdateCharacterFromMonsterSurvivors();
+        Assert.Equal(new Vector2(10, 0), standing.rectTransform.anchoredPosition);
+
+        var size = standing.rectTransform.sizeDelta;
+        experience.AddXP(10);
+        Assert.NotEqual(size, standing.rectTransform.sizeDelta);
+        Host.Run(2.2f);
+        Assert.Same(normal, standing.sprite);
+        Assert.Equal(size, standing.rectTransform.sizeDelta);
+    }
+
     // Job 32: a video portrait plays its clip into a render texture of the clip's size; a hit shows
     // the damage sprite in its place, and the video plays again after.
     [Fact]
@@ -188,7 +214,11 @@ public class PortraitTests : HostTest
     {
         var clip = new VideoClip("Portrait", 720, 1280, 5);
         Build(clip);
-        Host.Run(0.1f);
+        player.TakeDamage(10); // while the clip is still preparing
+        Host.Step();
+        Assert.Same(hurt, standing.sprite);
+        Assert.True(standing.gameObject.activeSelf);
+        Host.Run(0.7f);
         Assert.True(video.isPlaying);
         Assert.Same(clip, video.clip);
         Assert.True(video.isLooping);
@@ -246,6 +276,21 @@ public class PortraitTests : HostTest
         Assert.True(Logged(LogType.Log, "Timeline safely progressed"));
         Assert.Equal(PlayState.Paused, director.state);
         Assert.Equal(0d, director.time);
+    }
+
+    // Job 34: a complete screen found by its name stays shown, though its canvas's name holds "UI".
+    [Fact]
+    public void ForceCompleteKeepsAScreenFoundByNameShown()
+    {
+        Build(completeScreen: false);
+        var canvas = new GameObject("Game UI", typeof(RectTransform), typeof(Canvas));
+        var screen = Ui("Stage Complete Screen", canvas.transform);
+        screen.AddComponent<Image>();
+        CheatManager.Instance.ForceStageComplete = true;
+        Host.Run(0.5f);
+
+        Assert.True(screen.activeInHierarchy);
+        Assert.Equal(0f, Time.timeScale);
     }
 
     // Job 32: hits are not shown while a window such as the abilities window is open, nor for a

@@ -178,6 +178,16 @@ public class ScreenTests : HostTest
         Host.Step();
         var focused = new Color(0.8f, 0.8f, 1f, 1f);
         Assert.Equal(new[] { false, true, false }, buttons.Select(b => b.GetComponent<Renderer>().material.color == focused));
+
+        // The stick moves the focus too, though A's Update runs before the focused B's.
+        Input.SetAxis("Horizontal", 1f);
+        Host.Step();
+        Assert.Equal(new[] { false, false, true }, buttons.Select(b => b.GetComponent<Renderer>().material.color == focused));
+        Input.SetAxis("Horizontal", 0f);
+
+        // The mouse taking the focus redraws the button that had it.
+        MouseEvents.MoveOver(buttons[0].gameObject);
+        Assert.Equal(Color.white, buttons[2].GetComponent<Renderer>().material.color);
     }
 
     AutoFocusTransition Chain(out Button next, out Button down)
@@ -219,6 +229,24 @@ public class ScreenTests : HostTest
         Host.Run(0.2f);
         Assert.Same(a.gameObject, es.currentSelectedGameObject);
         Assert.True(Logged(LogType.Error, "'B' が非アクティブまたは非インタラクト可能です"));
+
+        // Without a PlayerInput the arrow keys are read as one vector.
+        Keyboard.current["downArrow"].Press();
+        es.SetSelectedGameObject(null);
+        a.Select();
+        Host.Run(0.2f);
+        Assert.Same(down.gameObject, es.currentSelectedGameObject);
+        Keyboard.current["downArrow"].Release();
+
+        // Switched off during the delay, it still hands the selection on the next time.
+        a.Select();
+        a.gameObject.SetActive(false);
+        a.gameObject.SetActive(true);
+        right.interactable = true;
+        es.SetSelectedGameObject(null);
+        a.Select();
+        Host.Run(0.2f);
+        Assert.Same(right.gameObject, es.currentSelectedGameObject);
     }
 
     [Fact]

@@ -1,6 +1,10 @@
 // Stand-in for the Unity Input System package (controls): not the project's own code.
 // The host presses and releases buttons and sets sticks before a frame; "this frame" means the
 // next frame Host.Step runs. A change performs (or cancels) the enabled actions bound to the control.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
 namespace UnityEngine.InputSystem.Controls
 {
     public abstract class InputControl
@@ -52,5 +56,17 @@ namespace UnityEngine.InputSystem.Controls
             value = v;
             InputSystem.Changed(this);
         }
+    }
+
+    /// <summary>A "2DVector" composite: Up, Down, Left and Right buttons read as one vector.</summary>
+    internal sealed class Vector2Composite : InputControl
+    {
+        internal readonly Dictionary<string, string> parts = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        internal Vector2Composite(string name) : base(name) { }
+        private bool Pressed(string part) => parts.TryGetValue(part, out var path) && InputSystem.FindControl(path)?.IsActuated() == true;
+        internal bool Has(InputControl control) => parts.Values.Any(p => InputSystem.FindControl(p) == control);
+        internal override object Value =>
+            new Vector2((Pressed("Right") ? 1f : 0f) - (Pressed("Left") ? 1f : 0f), (Pressed("Up") ? 1f : 0f) - (Pressed("Down") ? 1f : 0f)).normalized;
+        public override bool IsActuated() => parts.Keys.Any(Pressed);
     }
 }

@@ -232,7 +232,7 @@ public class FoundationTests : HostTest
 
             cheats.ResetAllCheats();
             Assert.False(cheats.ForceSuicide);
-            Assert.Equal(1000, cheats.MoneyToAdd);
+            Assert.Equal(10000, cheats.MoneyToAdd);
         }
         finally
         {
@@ -257,6 +257,12 @@ public class FoundationTests : HostTest
         spent.SetStageSpentMoney(1, 0);
         Assert.Equal(StageClearStatus.ZeroCostClear, spent.GetStageClearStatus(1));
         Assert.Equal(500, spent.GetTotalSpentMoneyAllStages());
+
+        // Cleared after a save, the records do not come back from the saved lists.
+        spent.Flush();
+        spent.ClearAllRecords();
+        Assert.False(spent.HasRecord(0));
+        Assert.Equal(-999, spent.GetStageSpentMoney(1));
     }
 
     [Fact]

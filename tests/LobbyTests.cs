@@ -409,7 +409,7 @@ public class LobbyTests : HostTest
         var display = Add<StatusDisplayUI>("StatusDisplay", lobby.transform);
         var panel = Node("Panel", display.transform);
         Set(display, "statusPanel", panel);
-        Set(Add<StatusBackgroundController>("Background", lobby.transform), "statusDisplayUI", display);
+        var controller = Set(Add<StatusBackgroundController>("Background", lobby.transform), "statusDisplayUI", display);
         Host.Step();
         var background = panel.transform.GetChild(0).GetComponent<Image>();
         Assert.Equal(0f, background.color.a);
@@ -424,5 +424,14 @@ public class LobbyTests : HostTest
         Time.timeScale = 0f;
         Host.Step();
         Assert.Equal(0f, background.color.a);
+
+        // A panel set while paused shows the pause background at once, placed by its own size.
+        var shown = Node("Shown", display.transform);
+        ((RectTransform)shown.transform).sizeDelta = new Vector2(100, 50);
+        Set(Set(controller, "useCustomSize", false), "backgroundAnchor", TextAnchor.UpperLeft);
+        controller.SetStatusPanel(shown);
+        var placed = shown.transform.GetChild(0);
+        Assert.Equal(0.5f, placed.GetComponent<Image>().color.a);
+        Assert.Equal(new Vector2(60, -35), ((RectTransform)placed).anchoredPosition);
     }
 }

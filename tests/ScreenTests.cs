@@ -288,9 +288,9 @@ public class ScreenTests : HostTest
         Host.Run(1f);
         Assert.Equal(0f, text.transform.localPosition.y, 2);
 
-        MouseEvents.MoveOver(button);
+        es.PointerEnter(button);
         es.PointerDown(button);
-        MouseEvents.MoveOver(null);
+        es.PointerExit(button);
         Host.Run(1f);
         Assert.Equal(0f, text.transform.localPosition.y, 2);
     }

@@ -211,9 +211,10 @@ public class StageTests : HostTest
     [Fact]
     public void ContinuousWaveSpawnsAtItsRate()
     {
-        Clip<ContinuousWave>(Waves(EnemyType.Regular), 0, 10, ("continuousSpawnPerSecond", 2f), ("circularSpawn", true),
+        var wave = Clip<ContinuousWave>(Waves(EnemyType.Regular), 0, 10, ("continuousSpawnPerSecond", 2f), ("circularSpawn", true),
             ("waveOverride", new WaveOverride { speedMultiplier = 0 }));
         Build((EnemyType.Regular, EnemyPrefab<EnemyBehavior>("Enemy")));
+        Assert.Equal(10, wave.EnemiesCount); // half the rate over the clip's 10 seconds
         player.transform.position = new Vector3(3, 0, 0);
 
         Host.Run(0.95f);
@@ -325,6 +326,13 @@ public class StageTests : HostTest
             Assert.Equal(32, line.positionCount);
             Assert.Equal(0.5f, Vector3.Distance(line.GetPosition(8), enemy.transform.position), 3);
 
+            // The offset is scaled with the enemy, which flips to face the player.
+            enemy.GetComponent<CircleCollider2D>().offset = new Vector2(0.5f, 0);
+            enemy.transform.localScale = new Vector3(-2, 2, 1);
+            Host.Step();
+            var center = enemy.transform.position + new Vector3(0.5f * enemy.transform.localScale.x, 0, 0);
+            Assert.Equal(1f, Vector3.Distance(line.GetPosition(8), center), 3);
+
             enemy.GetType().GetMethod("Die", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(enemy, new object[] { true });
             Host.Step();
             Assert.False(line.enabled);
@@ -384,9 +392,12 @@ public class StageTests : HostTest
         Assert.NotNull(GameObject.Find("Preview(Clone)"));
         var card = Cards()[1];
         var type = card.Data.AbilityType;
+        var fading = new GameObject("Fading").AddComponent<CanvasGroup>();
+        fading.alpha = 0.25f;
         EventSystem.current.Click(card.gameObject);
         Assert.True(StageController.AbilityManager.IsAbilityAquired(type));
         Assert.Null(GameObject.Find("Preview(Clone)"));
+        Assert.Equal(0.25f, fading.alpha); // clearing the preview leaves other fades alone
         Assert.Equal(0, card.Data.Level);
 
         Host.Run(0.4f);

@@ -224,7 +224,7 @@ namespace JalreTor
             // Clears the fields directly, so no events fire and isInitialized is left unchanged.
             forceStageComplete = false;
             forceSuicide = false;
-            moneyToAdd = 1000;
+            moneyToAdd = 10000;
         }
         
         /// <summary>

@@ -31,6 +31,7 @@ namespace JalreTor
         private LineRenderer lineRenderer;
         private Collider2D targetCollider;
         private EnemyBehavior enemyBehavior;
+        private Material createdMaterial; // lineMaterial未設定時に作成したマテリアル
 
         void Awake()
         {
@@ -80,6 +81,9 @@ namespace JalreTor
         {
             // リストから自分自身を削除
             allVisualizers.Remove(this);
+
+            // 自前で作成したマテリアルを破棄
+            if (createdMaterial != null) Destroy(createdMaterial);
         }
 
         private void SetupLineRenderer()
@@ -105,9 +109,10 @@ namespace JalreTor
         private Material CreateDefaultMaterial()
         {
             // When no material is assigned, each instance gets its own material, tinted with
-            // colliderColor at setup.
+            // colliderColor at setup and destroyed with the instance.
             Material mat = new Material(Shader.Find("Sprites/Default"));
             mat.color = colliderColor;
+            createdMaterial = mat;
             return mat;
         }
 
@@ -156,13 +161,13 @@ namespace JalreTor
         }
 
         /// <summary>
-        /// Only this transform's localScale is applied. The larger axis scales the radius: radius
-        /// 0.5 with scale (2, 1) gives 1.
+        /// Only this transform's localScale is applied, to the offset and the radius. The larger
+        /// axis scales the radius: radius 0.5 with scale (2, 1) gives 1.
         /// </summary>
         private void DrawCircleCollider(CircleCollider2D circleCollider)
         {
             // オフセットを考慮した中心座標
-            Vector3 center = transform.position + (Vector3)circleCollider.offset;
+            Vector3 center = transform.position + Vector3.Scale(circleCollider.offset, transform.localScale);
 
             // ローカルスケールを考慮した半径
             float radius = circleCollider.radius * Mathf.Max(transform.localScale.x, transform.localScale.y);
@@ -184,7 +189,7 @@ namespace JalreTor
         private void DrawBoxCollider(BoxCollider2D boxCollider)
         {
             // オフセットを考慮した中心座標
-            Vector3 center = transform.position + (Vector3)boxCollider.offset;
+            Vector3 center = transform.position + Vector3.Scale(boxCollider.offset, transform.localScale);
 
             // サイズをローカルスケールで調整
             Vector2 size = boxCollider.size;
@@ -206,7 +211,7 @@ namespace JalreTor
         private void DrawCapsuleCollider(CapsuleCollider2D capsuleCollider)
         {
             // オフセットを考慮した中心座標
-            Vector3 center = transform.position + (Vector3)capsuleCollider.offset;
+            Vector3 center = transform.position + Vector3.Scale(capsuleCollider.offset, transform.localScale);
 
             // サイズをローカルスケールで調整
             Vector2 size = capsuleCollider.size;

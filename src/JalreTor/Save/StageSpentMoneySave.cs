@@ -220,13 +220,15 @@ namespace JalreTor.Save
 
         public void RemoveStageRecord(int stageId)
         {
-            // Changes only the dictionary. The saved lists follow on the next Flush.
+            // The saved lists follow at once, so the lazy rebuild cannot bring the record back.
             stageSpentMoney.Remove(stageId);
+            Flush();
         }
 
         public void ClearAllRecords()
         {
             stageSpentMoney.Clear();
+            Flush();
         }
     }
 }

@@ -16,7 +16,7 @@ namespace JalreTor.Timeline
         /// The estimate uses half the nominal rate over the clip's duration, truncated. For
         /// example, 1 per second over 10 seconds gives 5.
         /// </summary>
-        public override int EnemiesCount => (int)(continuousSpawnPerSecond * duration / 2);
+        public override int EnemiesCount => (int)(continuousSpawnPerSecond * ClipDuration / 2);
 
         public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
         {

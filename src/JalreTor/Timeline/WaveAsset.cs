@@ -20,5 +20,9 @@ namespace JalreTor.Timeline
         /// This is not serialized; WaveTrack assigns it each time the graph is built.
         /// </summary>
         public EnemyType EnemyType { get; set; }
+        /// <summary>
+        /// The length of the clip that holds this asset; WaveTrack assigns it with EnemyType.
+        /// </summary>
+        public double ClipDuration { get; set; }
     }
 }

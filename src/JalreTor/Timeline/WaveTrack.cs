@@ -21,6 +21,7 @@ namespace JalreTor.Timeline
                 // This must run before base.CreatePlayable, which calls the asset's CreatePlayable
                 // that copies EnemyType into the behaviour.
                 asset.EnemyType = enemyType;
+                asset.ClipDuration = clip.duration;
             }
             return base.CreatePlayable(graph, gameObject, clip);
         }

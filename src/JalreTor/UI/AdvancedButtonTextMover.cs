@@ -9,7 +9,7 @@ namespace JalreTor.UI
     /// Moves the label down while the pointer is held and eases it back on release. The Button is
     /// optional and is only used for its interactable flag.
     /// </summary>
-    public class AdvancedButtonTextMover : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+    public class AdvancedButtonTextMover : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerExitHandler
     {
         [SerializeField] private TextMeshProUGUI buttonText;
         [SerializeField] private float moveDistance = 2f; // Расстояние смещения текста при нажатии
@@ -74,7 +74,7 @@ namespace JalreTor.UI
         }
 
         // Для случая, если курсор переместился с кнопки, не отпуская её
-        private void OnMouseExit()
+        public void OnPointerExit(PointerEventData eventData)
         {
             if (isPressed)
             {

@@ -224,26 +224,27 @@ namespace JalreTor.UI
             if (backgroundRect == null)
                 return;
 
-            // 根据锚点设置位置
+            // 根据锚点设置位置（按实际尺寸：自定义尺寸或面板加内边距）
+            Vector2 size = backgroundRect.sizeDelta;
             Vector2 anchorMin, anchorMax, anchoredPosition;
 
             switch (backgroundAnchor)
             {
                 case TextAnchor.UpperLeft:
                     anchorMin = anchorMax = new Vector2(0f, 1f);
-                    anchoredPosition = new Vector2(backgroundSize.x * 0.5f, -backgroundSize.y * 0.5f);
+                    anchoredPosition = new Vector2(size.x * 0.5f, -size.y * 0.5f);
                     break;
                 case TextAnchor.UpperCenter:
                     anchorMin = anchorMax = new Vector2(0.5f, 1f);
-                    anchoredPosition = new Vector2(0, -backgroundSize.y * 0.5f);
+                    anchoredPosition = new Vector2(0, -size.y * 0.5f);
                     break;
                 case TextAnchor.UpperRight:
                     anchorMin = anchorMax = new Vector2(1f, 1f);
-                    anchoredPosition = new Vector2(-backgroundSize.x * 0.5f, -backgroundSize.y * 0.5f);
+                    anchoredPosition = new Vector2(-size.x * 0.5f, -size.y * 0.5f);
                     break;
                 case TextAnchor.MiddleLeft:
                     anchorMin = anchorMax = new Vector2(0f, 0.5f);
-                    anchoredPosition = new Vector2(backgroundSize.x * 0.5f, 0);
+                    anchoredPosition = new Vector2(size.x * 0.5f, 0);
                     break;
                 case TextAnchor.MiddleCenter:
                     anchorMin = anchorMax = new Vector2(0.5f, 0.5f);
@@ -251,19 +252,19 @@ namespace JalreTor.UI
                     break;
                 case TextAnchor.MiddleRight:
                     anchorMin = anchorMax = new Vector2(1f, 0.5f);
-                    anchoredPosition = new Vector2(-backgroundSize.x * 0.5f, 0);
+                    anchoredPosition = new Vector2(-size.x * 0.5f, 0);
                     break;
                 case TextAnchor.LowerLeft:
                     anchorMin = anchorMax = new Vector2(0f, 0f);
-                    anchoredPosition = new Vector2(backgroundSize.x * 0.5f, backgroundSize.y * 0.5f);
+                    anchoredPosition = new Vector2(size.x * 0.5f, size.y * 0.5f);
                     break;
                 case TextAnchor.LowerCenter:
                     anchorMin = anchorMax = new Vector2(0.5f, 0f);
-                    anchoredPosition = new Vector2(0, backgroundSize.y * 0.5f);
+                    anchoredPosition = new Vector2(0, size.y * 0.5f);
                     break;
                 case TextAnchor.LowerRight:
                     anchorMin = anchorMax = new Vector2(1f, 0f);
-                    anchoredPosition = new Vector2(-backgroundSize.x * 0.5f, backgroundSize.y * 0.5f);
+                    anchoredPosition = new Vector2(-size.x * 0.5f, size.y * 0.5f);
                     break;
                 default:
                     anchorMin = anchorMax = new Vector2(0f, 1f);
@@ -397,7 +398,7 @@ namespace JalreTor.UI
         public void SetPauseBackgroundColor(Color color)
         {
             pauseBackgroundColor = color;
-            if (isPaused)
+            if (isPaused || !showBackgroundOnPauseOnly)
             {
                 UpdateBackgroundVisibility();
             }
@@ -433,6 +434,7 @@ namespace JalreTor.UI
         {
             statusPanel = panel;
             SetupBackground();
+            UpdateBackgroundVisibility();
         }
 
         private void OnValidate()

@@ -6,7 +6,8 @@ namespace utage.ButtonTextMover
 {
     public class AdvancedButtonTextMover : MonoBehaviour,
     IPointerDownHandler,
-    IPointerUpHandler
+    IPointerUpHandler,
+    IPointerExitHandler
     {
         [SerializeField] private Text buttonText;
         [SerializeField] private float moveDistance = 2f;
@@ -77,7 +78,7 @@ namespace utage.ButtonTextMover
         }
 
         // マウスの場合、ボタンの外に出た時も元の位置に戻す
-        void OnMouseExit()
+        public void OnPointerExit(PointerEventData eventData)
         {
             if (isPressed)
             {

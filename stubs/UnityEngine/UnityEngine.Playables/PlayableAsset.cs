@@ -4,10 +4,8 @@ namespace UnityEngine.Playables
     /// <summary>An asset that creates a playable in a graph; a clip of a timeline holds one.</summary>
     public abstract class PlayableAsset : ScriptableObject
     {
-        internal double clipDuration;
-
-        /// <summary>The duration of the clip that holds this asset.</summary>
-        public virtual double duration => clipDuration;
+        /// <summary>The asset's own duration: unbounded unless a subclass says otherwise.</summary>
+        public virtual double duration => double.PositiveInfinity;
 
         public virtual Playable CreatePlayable(PlayableGraph graph, GameObject owner) => Playable.Null;
     }

@@ -67,6 +67,7 @@ namespace JalreTor.Abilities.UI
         GameObject currentPreviewArrow = null;
         List<IEasingCoroutine> blinkingCoroutines = new List<IEasingCoroutine>();
         List<UnityEngine.Coroutine> blinkingManualCoroutines = new List<UnityEngine.Coroutine>();
+        List<CanvasGroup> blinkingCanvasGroups = new List<CanvasGroup>();
 
         public UnityAction onPanelClosed;
         public UnityAction onPanelStartedClosing;
@@ -972,6 +973,7 @@ namespace JalreTor.Abilities.UI
             }
 
             // アルファ値を制御する点滅コルーチンを開始
+            blinkingCanvasGroups.Add(canvasGroup);
             var blinkingCoroutine = StartCoroutine(BlinkCoroutine(canvasGroup));
             blinkingManualCoroutines.Add(blinkingCoroutine);
         }
@@ -1045,7 +1047,7 @@ namespace JalreTor.Abilities.UI
             }
             blinkingManualCoroutines.Clear();
             
-            // すべてのスキル要素のアルファ値をリセット
+            // 点滅させたスキル要素のアルファ値をリセット
             ResetCanvasGroupAlpha();
         }
 
@@ -1054,15 +1056,15 @@ namespace JalreTor.Abilities.UI
         /// </summary>
         void ResetCanvasGroupAlpha()
         {
-            // 全てのCanvasGroupコンポーネントを探してアルファ値をリセット
-            var allCanvasGroups = FindObjectsOfType<CanvasGroup>();
-            foreach (var canvasGroup in allCanvasGroups)
+            // 点滅させたCanvasGroupだけアルファ値をリセット
+            foreach (var canvasGroup in blinkingCanvasGroups)
             {
-                if (canvasGroup.alpha < 1f)
+                if (canvasGroup != null && canvasGroup.alpha < 1f)
                 {
                     canvasGroup.alpha = 1f;
                 }
             }
+            blinkingCanvasGroups.Clear();
         }
 
         /// <summary>

@@ -277,7 +277,7 @@ public class ScreenTests : HostTest
     public void PressedButtonTextMovesDownAndBack()
     {
         var es = Events();
-        var button = new GameObject("Button", typeof(Button), typeof(Collider));
+        var button = new GameObject("Button", typeof(Button));
         var text = MoverText(button);
         Set(button.AddComponent<utage.ButtonTextMover.AdvancedButtonTextMover>(), "buttonText", text);
         Host.Step();

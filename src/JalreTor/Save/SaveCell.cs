@@ -40,7 +40,7 @@ namespace JalreTor.Save
         public void Reconstruct<T>() where T: ISave
         {
             // The JSON is read as the caller's type T.
-            save = (ISave)JsonUtility.FromJson<T>(json);
+            save = JsonUtility.FromJson<T>(json);
             IsReassembled = true;
         }
     }

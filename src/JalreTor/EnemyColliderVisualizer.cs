@@ -222,14 +222,14 @@ namespace JalreTor
             bool isVertical = capsuleCollider.direction == CapsuleDirection2D.Vertical;
 
             // 半径と矩形部分の長さを計算
-            float radius = isVertical ? size.x : size.y;
+            float diameter = isVertical ? size.x : size.y;
             float height = isVertical ? size.y : size.x;
 
-            // "radius" is the full width across the capsule, so halfRadius is the real cap radius.
-            // Vertical size (1, 3) gives halfRadius 0.5 and rectHeight 2, with the cap centres at
+            // "diameter" is the full width across the capsule, so radius is the real cap radius.
+            // Vertical size (1, 3) gives radius 0.5 and rectHeight 2, with the cap centres at
             // ±1.
-            float halfRadius = radius * 0.5f;
-            float rectHeight = height - radius;
+            float radius = diameter * 0.5f;
+            float rectHeight = height - diameter;
 
             // カプセルを構成する線を描く
             int points = circleSegments;
@@ -248,8 +248,8 @@ namespace JalreTor
                     {
                         // 上半球
                         point = center + new Vector3(
-                            Mathf.Cos(angle) * halfRadius,
-                            rectHeight * 0.5f + Mathf.Sin(angle) * halfRadius,
+                            Mathf.Cos(angle) * radius,
+                            rectHeight * 0.5f + Mathf.Sin(angle) * radius,
                             0f
                         );
                     }
@@ -257,8 +257,8 @@ namespace JalreTor
                     {
                         // 下半球
                         point = center + new Vector3(
-                            Mathf.Cos(angle) * halfRadius,
-                            -rectHeight * 0.5f + Mathf.Sin(angle) * halfRadius,
+                            Mathf.Cos(angle) * radius,
+                            -rectHeight * 0.5f + Mathf.Sin(angle) * radius,
                             0f
                         );
                     }
@@ -271,8 +271,8 @@ namespace JalreTor
                     {
                         // 右半球
                         point = center + new Vector3(
-                            rectHeight * 0.5f + Mathf.Cos(angle) * halfRadius,
-                            Mathf.Sin(angle) * halfRadius,
+                            rectHeight * 0.5f + Mathf.Cos(angle) * radius,
+                            Mathf.Sin(angle) * radius,
                             0f
                         );
                     }
@@ -280,8 +280,8 @@ namespace JalreTor
                     {
                         // 左半球
                         point = center + new Vector3(
-                            -rectHeight * 0.5f + Mathf.Cos(angle) * halfRadius,
-                            Mathf.Sin(angle) * halfRadius,
+                            -rectHeight * 0.5f + Mathf.Cos(angle) * radius,
+                            Mathf.Sin(angle) * radius,
                             0f
                         );
                     }

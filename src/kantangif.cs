@@ -3,21 +3,21 @@ using UnityEngine;
 public class kantangif : MonoBehaviour
 {
     public Sprite[] gif;
-    private int noko;
-    private int gyao;
+    private int framesLeft;
+    private int spriteIndex;
     [SerializeField]
     private bool loop;
 
     public int frame = 1;
-    SpriteRenderer hoge;
+    SpriteRenderer spriteRenderer;
 
     public bool stop = false;
     // Start is called before the first frame update
     void Start()
     {
-        hoge = this.gameObject.GetComponent<SpriteRenderer>();
-        hoge.sprite = gif[0];
-        noko = frame;
+        spriteRenderer = this.gameObject.GetComponent<SpriteRenderer>();
+        spriteRenderer.sprite = gif[0];
+        framesLeft = frame;
     }
 
     // Update is called once per frame
@@ -25,23 +25,23 @@ public class kantangif : MonoBehaviour
     {
         if (stop)
         {
-            if (noko == 0)
+            if (framesLeft == 0)
             {
-                gyao++;
-                if (gyao == gif.Length && loop)
+                spriteIndex++;
+                if (spriteIndex == gif.Length && loop)
                 {
-                    gyao = 0;
+                    spriteIndex = 0;
                 }
-                else if (gyao >= gif.Length)
+                else if (spriteIndex >= gif.Length)
                 {
-                    gyao = gif.Length - 1;
+                    spriteIndex = gif.Length - 1;
                 }
-                hoge.sprite = gif[gyao];
-                noko = frame;
+                spriteRenderer.sprite = gif[spriteIndex];
+                framesLeft = frame;
             }
             else
             {
-                noko--;
+                framesLeft--;
             }
         }
     }

@@ -6,7 +6,6 @@ using Utage;
 using System.Globalization;
 using System.Collections;
 using System.Text.RegularExpressions;
-using Utage;
 
 public static class MovieCommands
 {

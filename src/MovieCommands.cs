@@ -593,7 +593,7 @@ public static class MovieCommands
     {
         try
         {
-            var col = (AdvColumnName)(AdvColumnName.Arg1 + (oneBasedIndex - 1));
+            var col = AdvColumnName.Arg1 + (oneBasedIndex - 1);
             var s = cmd.ParseCellOptional<string>(col, def);
             return string.IsNullOrEmpty(s) ? def : s;
         }

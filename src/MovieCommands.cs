@@ -420,15 +420,15 @@ public static class MovieCommands
     static void DoVolume(AdvEngine engine, AdvCommandSendMessage cmd)
     {
         string targetName = DefaultTarget;
-        float raw = Mathf.Clamp01(ParseFloat(GetArgOr(cmd, 2, "1.0"), 1f));
+        float movieVol = Mathf.Clamp01(ParseFloat(GetArgOr(cmd, 2, "1.0"), 1f));
 
-        if (!TryGetTarget(targetName, out var go, out var vp, out var raw0)) return;
+        if (!TryGetTarget(targetName, out var go, out var vp, out var raw)) return;
 
         var follower = EnsureVolumeFollower(go, vp);
-        follower.MovieClipVolume = raw;
+        follower.MovieClipVolume = movieVol;
 
         const float eps = 0.0001f;
-        if (raw <= eps)
+        if (movieVol <= eps)
         {
             follower.ForceNoneMode = true;
             vp.audioOutputMode = UnityEngine.Video.VideoAudioOutputMode.None;

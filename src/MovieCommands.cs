@@ -83,7 +83,7 @@ public static class MovieCommands
             v_d |= Input.GetKeyDown(KeyCode.DownArrow);
 
             // X / joystick button 1 を速度リセットに使用
-            bool kp0 = Input.GetKeyDown(KeyCode.X) || Input.GetKeyDown(KeyCode.JoystickButton1);
+            bool resetSpeed = Input.GetKeyDown(KeyCode.X) || Input.GetKeyDown(KeyCode.JoystickButton1);
 
             // 一時停止中は Up/Down ガード
             if (VP != null && Mathf.Approximately(VP.playbackSpeed, 0f))
@@ -101,7 +101,7 @@ public static class MovieCommands
             if (h_l) TrySwitchClip(-1, rollbackToOneIfMissing: false);
 
             // 速度=1.0x に戻す ※ 一時停止中は無効
-            if (kp0 && !Mathf.Approximately(VP.playbackSpeed, 0f))
+            if (resetSpeed && !Mathf.Approximately(VP.playbackSpeed, 0f))
                 SetSpeedExact(1.0f);
 
             _prevH = hRaw;

@@ -58,14 +58,14 @@ public static class RandomAttackCommands
         int chosen = candidates[UnityEngine.Random.Range(0, candidates.Count)];
 
         // 失踪フラグと宿泊フラグを直接設定
-        string key = $"C{chosen}_失踪済みフラグ";
-        string keyNot = $"C{chosen}_宿泊中フラグ";
+        string missingKey = $"C{chosen}_失踪済みフラグ";
+        string stayKey = $"C{chosen}_宿泊中フラグ";
 
-        bool setStaysTrue = engine.Param.TrySetParameter(key, true);
-        bool setNoStaysFalse = engine.Param.TrySetParameter(keyNot, false);
+        bool missingSet = engine.Param.TrySetParameter(missingKey, true);
+        bool stayCleared = engine.Param.TrySetParameter(stayKey, false);
 
         TrySetCommonId(engine, chosen);
-        UnityEngine.Debug.Log($"[RandomAttack] Selected C{chosen}. Set {key}=true (success:{setStaysTrue}), {keyNot}=false (success:{setNoStaysFalse}).");
+        UnityEngine.Debug.Log($"[RandomAttack] Selected C{chosen}. Set {missingKey}=true (success:{missingSet}), {stayKey}=false (success:{stayCleared}).");
     }
 
     private static void TrySetCommonId(AdvEngine engine, int id)

@@ -28,7 +28,7 @@ public static class SubroutineCommands
             return;
         }
 
-        var builder = "Sub";
+        var label = "Sub";
         var tokens = new[] { command.Arg2, command.Arg3, command.Arg4, command.Arg5, command.Arg6 };
         for (int i = 0; i < tokens.Length; i++)
         {
@@ -40,13 +40,13 @@ public static class SubroutineCommands
                 Debug.LogError($"[SubCall] 引数{i+2} '{t}' を Int として解決できませんでした");
                 return;
             }
-            builder += "_" + v;
+            label += "_" + v;
         }
-        Debug.Log($"[SubCall] Call to {builder}");
+        Debug.Log($"[SubCall] Call to {label}");
 
-        if (!LabelExists(engine, builder))
+        if (!LabelExists(engine, label))
         {
-            Debug.LogError($"[SubCall] ラベル '{builder}' が見つかりません。*{builder} を用意し、必要ならロード対象に含めてください。");
+            Debug.LogError($"[SubCall] ラベル '{label}' が見つかりません。*{label} を用意し、必要ならロード対象に含めてください。");
             return;
         }
 
@@ -88,13 +88,13 @@ public static class SubroutineCommands
         }
 
         if (!Invoke(jm, new[] { "RegistoreSubroutine", "RegisterSubroutine" },
-                args: new object[] { builder, infoObj }, types: new[] { typeof(string), infoObj.GetType() }))
+                args: new object[] { label, infoObj }, types: new[] { typeof(string), infoObj.GetType() }))
         {
             Debug.LogError("[SubCall] JumpManager.RegistoreSubroutine の呼び出しに失敗。SubCall を中止します。");
             return;
         }
 
-        engine.JumpScenario(builder);
+        engine.JumpScenario(label);
     }
 
     private static void DoEndSub(AdvEngine engine)

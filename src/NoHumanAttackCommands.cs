@@ -54,7 +54,7 @@ public static class NoHumanAttackCommands
         var candidates = new List<int>();
         for (int i = MinIndex; i <= MaxIndex; i++)
         {
-            bool staying2 = GetBoolSafe(engine, $"C{i}_宿泊中フラグ", false);
+            bool isStaying = GetBoolSafe(engine, $"C{i}_宿泊中フラグ", false);
             bool youkai = GetBoolSafe(engine, $"C{i}_人外フラグ", false);
             bool alive = GetBoolSafe(engine, $"C{i}_生存フラグ", false);
 
@@ -62,7 +62,7 @@ public static class NoHumanAttackCommands
             bool matchProtect = GetBoolIfExists(engine, $"C{i}_保護対象フラグ");
             bool matchExtra = GetBoolIfExists(engine, $"C{i}_追加保護対象フラグ");
 
-            if (staying2 && !youkai && alive && !matchProtect && !matchExtra)
+            if (isStaying && !youkai && alive && !matchProtect && !matchExtra)
                 candidates.Add(i);
         }
 

@@ -44,8 +44,8 @@ public static class VisitorSetupCommands
         // 役割設定
         if (!string.IsNullOrEmpty(arg4))
         {
-            string app = ResolveString(engine, arg4, arg4);
-            engine.Param.TrySetParameter("C0_役割", app);
+            string role = ResolveString(engine, arg4, arg4);
+            engine.Param.TrySetParameter("C0_役割", role);
         }
 
         // フラグ類の設定

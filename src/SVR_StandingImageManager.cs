@@ -1099,7 +1099,6 @@ public class SVR_StandingImageManager : MonoBehaviour
         while (true)
         {
             PlayerBehavior playerBehavior = FindObjectOfType<PlayerBehavior>();
-            CharacterBehavior characterBehavior = FindObjectOfType<CharacterBehavior>();
             
             if (playerBehavior != null)
             {

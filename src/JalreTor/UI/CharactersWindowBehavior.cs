@@ -20,7 +20,7 @@ namespace JalreTor.UI
         private CharactersDatabase database;
         [SerializeField]
         private AbilitiesDatabase abilitiesDatabase;
-        private bool isDetailVisible = true;
+        private bool isDetailHidden = true;
 
         [Space]
         [SerializeField] private GameObject itemPrefab;
@@ -122,7 +122,7 @@ namespace JalreTor.UI
         private Vector2 characterPopupDefaultAnchoredPos;
         private Color characterBackgroundDefaultColor;
         // 他クラスから読み取り専用で参照できるプロパティ
-        public bool IsDetailHidden => isDetailVisible;
+        public bool IsDetailHidden => isDetailHidden;
         public int SelectedCharacterNumber
         {
             get
@@ -680,9 +680,9 @@ namespace JalreTor.UI
         private void ToggleDetailDisplay()
         {
             // 表示状態を切り替え
-            isDetailVisible = !isDetailVisible;
+            isDetailHidden = !isDetailHidden;
 
-            if (isDetailVisible)
+            if (isDetailHidden)
             {
                 GameController.AudioManager.PlaySound(AudioManager.BUTTON_CLICK_HASH);
                 HideDetailObjects();
@@ -1263,7 +1263,7 @@ namespace JalreTor.UI
             UpdateCurrentCharacterDisplay();
 
             // 現在の設定を適用
-            if (isDetailVisible)
+            if (isDetailHidden)
             {
                 HideDetailObjects();
                 UpdateDetailButtonText("詳細を開く");
@@ -1944,7 +1944,7 @@ namespace JalreTor.UI
             ClearFocusAndReturnToSelected();
 
             // 詳細の表示フラグをリセット
-            isDetailVisible = true;
+            isDetailHidden = true;
             HideDetailObjects();
 
             // 戻るボタンフラグをリセット

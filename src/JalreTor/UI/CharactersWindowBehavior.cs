@@ -1465,13 +1465,13 @@ namespace JalreTor.UI
                 {
                     lastRowStart -= 3; // 要素がなくなった場合は1行前を参照
                 }
-                int lastRow2Start = lastRowStart + 1; // 中央列
-                if (lastRow2Start >= items.Count)
+                int lastRowCenterIndex = lastRowStart + 1; // 中央列
+                if (lastRowCenterIndex >= items.Count)
                 {
-                    lastRow2Start = items.Count - 1; // 要素がなくなった場合は最後の要素
+                    lastRowCenterIndex = items.Count - 1; // 要素がなくなった場合は最後の要素
                 }
 
-                backNav.selectOnUp = items[lastRow2Start].Selectable;
+                backNav.selectOnUp = items[lastRowCenterIndex].Selectable;
 
                 // 下: 利用可能なイベントボタンへ
                 if (characterEvent1Button != null && characterEvent1Button.gameObject.activeInHierarchy && characterEvent1Button.interactable)
@@ -1498,19 +1498,19 @@ namespace JalreTor.UI
                 {
                     detailLastRowStart -= 3; // 要素がなくなった場合は1行前を参照
                 }
-                int detailLastRow3Start = detailLastRowStart; // 左列
-                if (detailLastRow3Start >= items.Count)
+                int detailLastRowLeftIndex = detailLastRowStart; // 左列
+                if (detailLastRowLeftIndex >= items.Count)
                 {
-                    detailLastRow3Start = items.Count - 1;
-                    for (; detailLastRow3Start >= 0 && detailLastRow3Start % 3 != 0; detailLastRow3Start--)
+                    detailLastRowLeftIndex = items.Count - 1;
+                    for (; detailLastRowLeftIndex >= 0 && detailLastRowLeftIndex % 3 != 0; detailLastRowLeftIndex--)
                     {
                         // 左列以外をスキップ
                     }
                 }
 
-                if (detailLastRow3Start >= 0 && detailLastRow3Start < items.Count)
+                if (detailLastRowLeftIndex >= 0 && detailLastRowLeftIndex < items.Count)
                 {
-                    detailNav.selectOnUp = items[detailLastRow3Start].Selectable;
+                    detailNav.selectOnUp = items[detailLastRowLeftIndex].Selectable;
                 }
                 else
                 {
